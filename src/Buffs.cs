@@ -25,30 +25,30 @@ namespace M4A1Mod.Survivors.M4A1
 
             //#####################################
             // BUFFS
-            introStateBuff = Content.CreateAndAddBuff("M4A1IntroStateBuff",
+            introStateBuff = Modules.Content.CreateAndAddBuff("M4A1IntroStateBuff",
                 Assets.assetBundle.LoadAsset<Sprite>("dummyLink"),
                 Color.clear,
                 false, false);
 
-            smokeGrenadeBuff = Content.CreateAndAddBuff("M4A1SmokeGrenadeBuff",
+            smokeGrenadeBuff = Modules.Content.CreateAndAddBuff("M4A1SmokeGrenadeBuff",
                 Assets.assetBundle.LoadAsset<Sprite>("grenadeSmoke"),
                 Color.white,
                 false, false);
 
             // Same sprite as the smoke buff; only the tint tells the two apart. Color takes floats
             // from 0 to 1, so 110 is far above that range.
-            smokeGrenadeDebuff = Content.CreateAndAddBuff("M4A1SmokeGrenadeDebuff",
+            smokeGrenadeDebuff = Modules.Content.CreateAndAddBuff("M4A1SmokeGrenadeDebuff",
                 Assets.assetBundle.LoadAsset<Sprite>("grenadeSmoke"),
                 new Color(110, 0, 0),
                 false, false);
 
             // The last flag differs from the smoke buffs, which pass false there.
-            respawnSicknessDebuff = Content.CreateAndAddBuff("M4A1RespawnSicknessDebuff",
+            respawnSicknessDebuff = Modules.Content.CreateAndAddBuff("M4A1RespawnSicknessDebuff",
                 Assets.assetBundle.LoadAsset<Sprite>("respawnSickness"),
                 Color.white,
                 false, true);
 
-            dummyLinkSpawnCooldown = Content.CreateAndAddBuff("M4A1dummyLinkSpawnCooldown",
+            dummyLinkSpawnCooldown = Modules.Content.CreateAndAddBuff("M4A1dummyLinkSpawnCooldown",
                 Assets.assetBundle.LoadAsset<Sprite>("dummyLink"),
                 new Color(110, 0, 0),
                 false, true);
@@ -60,7 +60,7 @@ namespace M4A1Mod.Survivors.M4A1
         /// </summary>
         private static void MakeEquipBuff(string name, out BuffDef buffDef)
         {
-            buffDef = Content.CreateAndAddBuff("M4A1Equip" + name + "Buff",
+            buffDef = Modules.Content.CreateAndAddBuff("M4A1Equip" + name + "Buff",
                 Assets.assetBundle.LoadAsset<Sprite>("equip" + name),
                 Color.white,
                 false, false);

@@ -140,7 +140,7 @@ namespace M4A1Mod.Survivors.M4A1
             // One config value drives all four grenades, so they always share the same cooldown
             // timing. When true, the cooldown starts when the throw state ends rather than when
             // the key is pressed.
-            bool startCooldownOnThrow = Grenades.General.onlyStartCooldownOnThrow;
+            bool startCooldownOnThrow = Constants.Grenades.General.onlyStartCooldownOnThrow;
 
             SkillDefInfo stunGrenadeInfo = new SkillDefInfo();
             stunGrenadeInfo.skillName = "M4A1StunGrenade";
@@ -158,7 +158,7 @@ namespace M4A1Mod.Survivors.M4A1
             stunGrenadeInfo.activationStateMachineName = "Weapon2";
             stunGrenadeInfo.interruptPriority = InterruptPriority.Skill;
 
-            stunGrenadeInfo.baseRechargeInterval = Grenades.Stun.cooldown;
+            stunGrenadeInfo.baseRechargeInterval = Constants.Grenades.Stun.cooldown;
 
             stunGrenadeInfo.baseMaxStock = 1;
             stunGrenadeInfo.rechargeStock = 1;
@@ -191,7 +191,7 @@ namespace M4A1Mod.Survivors.M4A1
             explosiveGrenadeInfo.activationStateMachineName = "Weapon2";
             explosiveGrenadeInfo.interruptPriority = InterruptPriority.Skill;
 
-            explosiveGrenadeInfo.baseRechargeInterval = Grenades.Explosive.cooldown;
+            explosiveGrenadeInfo.baseRechargeInterval = Constants.Grenades.Explosive.cooldown;
 
             explosiveGrenadeInfo.baseMaxStock = 1;
             explosiveGrenadeInfo.rechargeStock = 1;
@@ -223,7 +223,7 @@ namespace M4A1Mod.Survivors.M4A1
             incendiaryGrenadeInfo.activationStateMachineName = "Weapon2";
             incendiaryGrenadeInfo.interruptPriority = InterruptPriority.Skill;
 
-            incendiaryGrenadeInfo.baseRechargeInterval = Grenades.Incendiary.cooldown;
+            incendiaryGrenadeInfo.baseRechargeInterval = Constants.Grenades.Incendiary.cooldown;
 
             incendiaryGrenadeInfo.baseMaxStock = 1;
             incendiaryGrenadeInfo.rechargeStock = 1;
@@ -255,7 +255,7 @@ namespace M4A1Mod.Survivors.M4A1
             smokeGrenadeInfo.activationStateMachineName = "Weapon2";
             smokeGrenadeInfo.interruptPriority = InterruptPriority.Skill;
 
-            smokeGrenadeInfo.baseRechargeInterval = Grenades.Smoke.cooldown;
+            smokeGrenadeInfo.baseRechargeInterval = Constants.Grenades.Smoke.cooldown;
 
             smokeGrenadeInfo.baseMaxStock = 1;
             smokeGrenadeInfo.rechargeStock = 1;
@@ -284,7 +284,7 @@ namespace M4A1Mod.Survivors.M4A1
             };
             // AddToArray returns a new array, so this reassigns the variable rather than changing
             // it in place. Both equip skills then share the resulting instance.
-            if (DummyLink.Dummy.copyPowerWeaponUsage) debugKeywordsEquip = debugKeywordsEquip.AddToArray(TORVIFEN_M4A1_PREFIX + "KEYWORD_DUMMIES_USES_TOGETHER");
+            if (Constants.DummyLink.Dummy.copyPowerWeaponUsage) debugKeywordsEquip = debugKeywordsEquip.AddToArray(TORVIFEN_M4A1_PREFIX + "KEYWORD_DUMMIES_USES_TOGETHER");
 
             SkillDefInfo equipParticleCannonInfo = new SkillDefInfo();
             equipParticleCannonInfo.skillName = "M4A1EquipParticleCannon";
@@ -370,8 +370,8 @@ namespace M4A1Mod.Survivors.M4A1
 
             // Stock count and restock time come from config. The upgraded variant below reads the
             // same values, so both always have the same charges.
-            dummyLinkInfo.baseMaxStock = DummyLink.Skill.maxStocks;
-            dummyLinkInfo.baseRechargeInterval = DummyLink.Skill.restockTime;
+            dummyLinkInfo.baseMaxStock = Constants.DummyLink.Skill.maxStocks;
+            dummyLinkInfo.baseRechargeInterval = Constants.DummyLink.Skill.restockTime;
 
             // Swapping or assigning this skill does not hand out free charges. The player starts
             // from the normal stock state instead.
@@ -395,8 +395,8 @@ namespace M4A1Mod.Survivors.M4A1
             dummyLinkScepterInfo.activationStateMachineName = "Weapon2";
             dummyLinkScepterInfo.interruptPriority = InterruptPriority.Skill;
 
-            dummyLinkScepterInfo.baseMaxStock = DummyLink.Skill.maxStocks;
-            dummyLinkScepterInfo.baseRechargeInterval = DummyLink.Skill.restockTime;
+            dummyLinkScepterInfo.baseMaxStock = Constants.DummyLink.Skill.maxStocks;
+            dummyLinkScepterInfo.baseRechargeInterval = Constants.DummyLink.Skill.restockTime;
 
             dummyLinkScepterInfo.fullRestockOnAssign = false;
             dummyLinkScepterInfo.isCombatSkill = false;

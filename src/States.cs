@@ -22,34 +22,34 @@ namespace M4A1Mod.Survivors.M4A1
         public static void Init()
         {
             // Weapon
-            Content.AddEntityState(typeof(AssaultRifle));
-            Content.AddEntityState(typeof(Shotgun));
+            Modules.Content.AddEntityState(typeof(AssaultRifle));
+            Modules.Content.AddEntityState(typeof(Shotgun));
             // Written with the full namespace because Weapon and Equip both define ParticleCannon,
             // and Minigun exists as both a type and a namespace. A short name here would be
             // ambiguous.
-            Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Weapon.ParticleCannon));
-            Content.AddEntityState(typeof(Windup));
-            Content.AddEntityState(typeof(Fire));
-            Content.AddEntityState(typeof(Revved));
-            Content.AddEntityState(typeof(Winddown));
+            Modules.Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Weapon.ParticleCannon));
+            Modules.Content.AddEntityState(typeof(Windup));
+            Modules.Content.AddEntityState(typeof(Fire));
+            Modules.Content.AddEntityState(typeof(Revved));
+            Modules.Content.AddEntityState(typeof(Winddown));
 
             // Grenades
-            Content.AddEntityState(typeof(ThrowStun));
-            Content.AddEntityState(typeof(ThrowSmoke));
-            Content.AddEntityState(typeof(ThrowExplosive));
-            Content.AddEntityState(typeof(ThrowIncendiary));
+            Modules.Content.AddEntityState(typeof(ThrowStun));
+            Modules.Content.AddEntityState(typeof(ThrowSmoke));
+            Modules.Content.AddEntityState(typeof(ThrowExplosive));
+            Modules.Content.AddEntityState(typeof(ThrowIncendiary));
 
             // Equip
-            Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Equip.ParticleCannon)); // Calling Equip.ParticleCannon over and over gets messy
-            Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Equip.Minigun));
+            Modules.Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Equip.ParticleCannon)); // Calling Equip.ParticleCannon over and over gets messy
+            Modules.Content.AddEntityState(typeof(M4A1Mod.Survivors.M4A1.SkillStates.Equip.Minigun));
 
             // Dummy Link
-            Content.AddEntityState(typeof(Default));
-            Content.AddEntityState(typeof(Scepter));
+            Modules.Content.AddEntityState(typeof(Default));
+            Modules.Content.AddEntityState(typeof(Scepter));
 
             // Helicopter
-            Content.AddEntityState(typeof(HelicopterExit));
-            Content.AddEntityState(typeof(HelicopterIdle));
+            Modules.Content.AddEntityState(typeof(HelicopterExit));
+            Modules.Content.AddEntityState(typeof(HelicopterIdle));
         }
     }
 }

@@ -2,7 +2,7 @@ using RoR2;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using static M4A1Mod.Survivors.M4A1.Constants.SkillDefs;
+using static M4A1Mod.Survivors.M4A1.SkillDefs;
 
 namespace M4A1Mod.Survivors.M4A1.Components {
     /// <summary>

@@ -128,7 +128,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 Utils.ResyncDummySkills(dummyMaster, self);
 
                 CharacterBody spawner = self.GetBody();
-                M4A1DummyLinkSpawnModify modify = spawner?.GetBody()?.GetComponent<M4A1DummyLinkSpawnModify>();
+                M4A1DummyLinkSpawnModify modify = spawner?.GetComponent<M4A1DummyLinkSpawnModify>();
                 if (modify != null && modify.modifyDummyLinkFunction != null)
                 {
                     modify.modifyDummyLinkFunction(dummyMaster);

@@ -74,7 +74,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
         private static bool ApplyRespawnSicknessIcon(SkillIcon skillIcon)
         {
             var sCharacterBody = skillIcon?.targetSkill?.characterBody;
-            if (sCharacterBody != null && sCharacterBody.HasBuff(Buffs.respawnSicknessDebuff))
+            if (sCharacterBody != null && sCharacterBody.HasBuff(M4A1.Buffs.respawnSicknessDebuff))
             {
                 var icon = skillIcon.iconImage;
                 icon.sprite = respawnSicknessSprite;
@@ -88,7 +88,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
                 for (int i = 0; i < sCharacterBody.timedBuffs.Count; i++)
                 {
-                    if (sCharacterBody.timedBuffs[i].buffIndex == Buffs.respawnSicknessDebuff.buffIndex)
+                    if (sCharacterBody.timedBuffs[i].buffIndex == M4A1.Buffs.respawnSicknessDebuff.buffIndex)
                     {
                         timeLost = sCharacterBody.timedBuffs[i].timer;
                         break;
@@ -163,7 +163,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 // the same buff do not toggle it again.
                 On.RoR2.CharacterBody.OnBuffFirstStackGained += (orig, self, buffDef) =>
                 {
-                    if(buffDef.buffIndex == Buffs.particleCannonBuff.buffIndex)
+                    if(buffDef.buffIndex == M4A1.Buffs.particleCannonBuff.buffIndex)
                     {
                         Survivors.M4A1.Utils.M4A1.TogglePowerWeaponMode(self, SkillDefs.particleCannon, true);
                     }
@@ -184,7 +184,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 {
                     // The equip skill cannot fire while respawn sickness is active, even with
                     // stock ready.
-                    return ret && skillSlot.characterBody.HasBuff(Buffs.respawnSicknessDebuff) == false;
+                    return ret && skillSlot.characterBody.HasBuff(M4A1.Buffs.respawnSicknessDebuff) == false;
                 }
                 return ret;
             }
@@ -204,7 +204,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
             {
                 On.RoR2.CharacterBody.OnBuffFirstStackGained += (orig, self, buffDef) =>
                 {
-                    if (buffDef.buffIndex == Buffs.minigunBuff.buffIndex)
+                    if (buffDef.buffIndex == M4A1.Buffs.minigunBuff.buffIndex)
                     {
                         Survivors.M4A1.Utils.M4A1.TogglePowerWeaponMode(self, SkillDefs.minigun, true);
                     }
@@ -221,7 +221,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
                 if (self.skillIndex == SkillDefs.equipMinigun.skillIndex)
                 {
-                    return ret && skillSlot.characterBody.HasBuff(Buffs.respawnSicknessDebuff) == false;
+                    return ret && skillSlot.characterBody.HasBuff(M4A1.Buffs.respawnSicknessDebuff) == false;
                 }
                 return ret;
             }
@@ -255,8 +255,8 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 {
                     // Spawning also needs the spawn cooldown buff to be gone, on top of normal
                     // stock and delay.
-                    return ret && (skillSlot.characterBody.HasBuff(Buffs.respawnSicknessDebuff) == false) 
-                        && (skillSlot.characterBody.HasBuff(Buffs.dummyLinkSpawnCooldown) == false);
+                    return ret && (skillSlot.characterBody.HasBuff(M4A1.Buffs.respawnSicknessDebuff) == false) 
+                        && (skillSlot.characterBody.HasBuff(M4A1.Buffs.dummyLinkSpawnCooldown) == false);
                 }
                 return ret;
             }
@@ -298,7 +298,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                     // Sickness takes priority; the cooldown tint and timer are not drawn over it.
                     if (ApplyRespawnSicknessIcon(self))
                         return;
-                    if (sCharacterBody.HasBuff(Buffs.dummyLinkSpawnCooldown))
+                    if (sCharacterBody.HasBuff(M4A1.Buffs.dummyLinkSpawnCooldown))
                     {
                         var icon = self.iconImage;
                         // Color components above 1 give a saturated red tint.
@@ -310,7 +310,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                             float time = Constants.DummyLink.Skill.forcedCooldown;
                             for (int i = 0; i < sCharacterBody.timedBuffs.Count; i++)
                             {
-                                if (sCharacterBody.timedBuffs[i].buffIndex == Buffs.dummyLinkSpawnCooldown.buffIndex)
+                                if (sCharacterBody.timedBuffs[i].buffIndex == M4A1.Buffs.dummyLinkSpawnCooldown.buffIndex)
                                 {
                                     time = sCharacterBody.timedBuffs[i].timer;
                                     break;

@@ -97,7 +97,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.SpawnDummyLink
         {
             // The cooldown buff length follows the skill slot's cooldown scale; a zero or negative
             // result adds no buff.
-            float num = DummyLink.Skill.forcedCooldown * activatorSkillSlot.cooldownScale;
+            float num = Constants.DummyLink.Skill.forcedCooldown * activatorSkillSlot.cooldownScale;
             if (num > 0)
             {
                 characterBody.AddTimedBuff(Buffs.dummyLinkSpawnCooldown, num);

@@ -47,7 +47,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon.Minigun
             if (!characterBody.HasBuff(Buffs.minigunBuff))
             {
                 Burst();
-                Utils.M4A1.TogglePowerWeaponMode(characterBody, SkillDefs.minigun);
+                Utils.M4A1.TogglePowerWeaponMode(characterBody, SkillDefs.minigun, false);
                 outer.SetNextState(new Winddown());
                 return;
             }
