@@ -72,19 +72,21 @@ namespace BepInEx.Bootstrap
         /// the manager object, where Unity calls its Awake.</summary>
         public static void LoadPlugins(Assembly assembly)
         {
-            foreach (var type in assembly.GetTypes().Where(t => typeof(BaseUnityPlugin).IsAssignableFrom(t) && !t.IsAbstract))
+            foreach (var type in assembly.GetTypes().Where(t => typeof(BaseUnityPlugin).IsAssignableFrom(t) && !t.IsAbstract)) LoadPlugin(type);
+        }
+
+        public static void LoadPlugin(Type type)
+        {
+            var meta = type.GetCustomAttribute<BepInPlugin>();
+            if (meta == null || PluginInfos.ContainsKey(meta.GUID)) return;
+            var info = new PluginInfo { Metadata = meta, Location = type.Assembly.Location };
+            PluginInfos[meta.GUID] = info;
+            if (managerObject == null)
             {
-                var meta = type.GetCustomAttribute<BepInPlugin>();
-                if (meta == null || PluginInfos.ContainsKey(meta.GUID)) continue;
-                var info = new PluginInfo { Metadata = meta, Location = assembly.Location };
-                PluginInfos[meta.GUID] = info;
-                if (managerObject == null)
-                {
-                    managerObject = new GameObject("BepInEx_Manager");
-                    UnityEngine.Object.DontDestroyOnLoad(managerObject);
-                }
-                info.Instance = (BaseUnityPlugin)managerObject.AddComponent(type);
+                managerObject = new GameObject("BepInEx_Manager");
+                UnityEngine.Object.DontDestroyOnLoad(managerObject);
             }
+            info.Instance = (BaseUnityPlugin)managerObject.AddComponent(type);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace UnityEngine
             }
             if (value.StartsWith("@"))
             {
-                GameObject g = root.transform.Find(value.Substring(1))?.gameObject;
+                GameObject g = Child(root, value.Substring(1));
                 return type == typeof(GameObject) ? (object)g : type == typeof(Transform) ? g.transform : g.GetComponent(type);
             }
             if (type.IsEnum) return Enum.Parse(type, value);

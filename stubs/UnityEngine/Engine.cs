@@ -244,6 +244,7 @@ namespace UnityEngine
         internal static T Instantiate<T>(T original, Transform parent, bool enter) where T : Object
         {
             if (original is ScriptableObject so) return (T)CopyValue(so, new Dictionary<object, object>(), true);
+            if (original is Material material) return (T)(object)new Material(material);
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             var copy = Copy(source, out var map);
             copy.name = source.name + "(Clone)";

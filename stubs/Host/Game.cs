@@ -1,0 +1,122 @@
+// Stand-in for the game's own flow, driven by a host program (the example or a test): load the
+// plug-ins (the chainloader), load content into the catalogs, raise the main menu, show a character
+// select display, start a run with the local player in the survivor's drop pod, place enemies, press
+// inputs and step time. The stand-in has no scenes: a stage is a Stage, a SceneInfo with a ring of
+// ground nodes and the flat ground plane.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BepInEx.Bootstrap;
+using RoR2;
+using RoR2.ContentManagement;
+using RoR2.Navigation;
+using RoR2.UI;
+using RoR2.UI.MainMenu;
+using UnityEngine;
+
+namespace StandIn
+{
+    public static class Game
+    {
+        static readonly List<Assembly> pluginAssemblies = new List<Assembly>();
+        public static CharacterMaster localPlayer { get; private set; }
+        public static readonly Dictionary<SkillSlot, SkillIcon> hud = new Dictionary<SkillSlot, SkillIcon>();
+
+        /// <summary>BepInEx's part: starts every [BepInPlugin] class of the given types' assemblies, or
+        /// just the given stand-in plug-ins (RiskOfOptions, CustomEmotesAPI, AncientScepter).</summary>
+        public static void LoadPlugins(Assembly assembly)
+        {
+            pluginAssemblies.Add(assembly);
+            Chainloader.LoadPlugins(assembly);
+        }
+
+        public static void LoadOptionalPlugin(System.Type standInPlugin) => Chainloader.LoadPlugin(standInPlugin);
+
+        /// <summary>The game's part after the plug-ins woke: content into the catalogs, achievements, main menu.</summary>
+        public static void LoadContentAndShowMainMenu()
+        {
+            ContentManager.LoadContent();
+            foreach (var assembly in pluginAssemblies) AchievementManager.RegisterAchievements(assembly);
+            new GameObject("RoR2Application").AddComponent<RoR2Application>();
+            new GameObject("MainMenu").AddComponent<MainMenuController>();
+            Engine.Step(Time.fixedDeltaTime);
+        }
+
+        /// <summary>Shows the survivor's display as the character select screen does.</summary>
+        public static GameObject ShowCharacterSelectDisplay(string survivorName)
+        {
+            var display = Object.Instantiate(SurvivorCatalog.FindSurvivorDef(survivorName).displayPrefab);
+            Engine.Step(Time.fixedDeltaTime);
+            return display;
+        }
+
+        /// <summary>Starts a run: a stage with ground nodes, the local player's master with the
+        /// survivor's body seated in its pod, and the HUD's skill icons.</summary>
+        public static CharacterMaster StartRun(string survivorName, DifficultyIndex difficulty = DifficultyIndex.Normal, SceneDef sceneDef = null)
+        {
+            var survivor = SurvivorCatalog.FindSurvivorDef(survivorName);
+            var run = new GameObject("Run").AddComponent<Run>();
+            run.selectedDifficulty = difficulty;
+            UnityEngine.Object.DontDestroyOnLoad(run.gameObject);
+            var masterObject = new GameObject("PlayerMaster(Clone)");
+            masterObject.AddComponent<Inventory>();
+            masterObject.AddComponent<PlayerCharacterMasterController>();
+            localPlayer = masterObject.AddComponent<CharacterMaster>();
+            localPlayer.teamIndex = TeamIndex.Player;
+            localPlayer.bodyPrefab = survivor.bodyPrefab;
+            UnityEngine.Object.DontDestroyOnLoad(masterObject);
+            Engine.Step(Time.fixedDeltaTime);
+            NewStage(sceneDef ?? ScriptableObject.CreateInstance<SceneDef>(), true);
+            return localPlayer;
+        }
+
+        static void NewStage(SceneDef sceneDef, bool inPod)
+        {
+            var stageObject = new GameObject("Stage");
+            var stage = stageObject.AddComponent<Stage>();
+            stage.sceneDef = sceneDef;
+            stage.playerSpawnTransform = new GameObject("PlayerSpawn").transform;
+            var info = stageObject.AddComponent<SceneInfo>();
+            info.groundNodes = ScriptableObject.CreateInstance<NodeGraph>();
+            for (int ring = 1; ring <= 12; ring++)
+                for (int a = 0; a < 12; a++)
+                    info.groundNodes.positions.Add(Quaternion.Euler(0f, a * 30f, 0f) * new Vector3(0f, 0f, ring * 5f));
+            var body = localPlayer.Respawn(Vector3.zero, Quaternion.identity);
+            if (inPod && body.preferredPodPrefab)
+            {
+                var pod = Object.Instantiate(body.preferredPodPrefab, Vector3.zero, Quaternion.identity);
+                pod.GetComponent<VehicleSeat>().AssignPassenger(body.gameObject);
+            }
+            BuildHud(body);
+            Engine.Step(Time.fixedDeltaTime);
+        }
+
+        static void BuildHud(CharacterBody body)
+        {
+            foreach (var icon in hud.Values) if (icon) Object.Destroy(icon.gameObject);
+            hud.Clear();
+            foreach (SkillSlot slot in new[] { SkillSlot.Primary, SkillSlot.Secondary, SkillSlot.Utility, SkillSlot.Special })
+            {
+                var iconObject = new GameObject("SkillIcon " + slot);
+                var icon = iconObject.AddComponent<SkillIcon>();
+                icon.iconImage = new GameObject("Icon").AddComponent<UnityEngine.UI.Image>();
+                icon.stockText = new GameObject("Stock").AddComponent<TMPro.TextMeshProUGUI>();
+                icon.cooldownText = new GameObject("Cooldown").AddComponent<TMPro.TextMeshProUGUI>();
+                foreach (var part in new Component[] { icon.iconImage, icon.stockText, icon.cooldownText }) part.transform.SetParent(iconObject.transform);
+                icon.targetSkill = body.skillLocator.GetSkill(slot);
+                hud[slot] = icon;
+            }
+        }
+
+        public static CharacterBody localBody => localPlayer ? localPlayer.GetBody() : null;
+
+        /// <summary>Asks the local player's vehicle to let them out.</summary>
+        public static bool RequestVehicleExit()
+        {
+            var body = localBody;
+            return body && body.currentVehicle && body.currentVehicle.RequestExit(body.gameObject);
+        }
+
+        public static void Step(float seconds) => Engine.Step(seconds);
+    }
+}
