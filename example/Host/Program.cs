@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using RoR2;
 using StandIn;
+using UnityEngine;
 
 class Program
 {
@@ -30,9 +31,31 @@ class Program
         Console.WriteLine("  " + Language.GetString("TORVIFEN_M4A1_ASSAULT_RIFLE_DESCRIPTION").Replace(Environment.NewLine, " "));
 
         var display = Game.ShowCharacterSelectDisplay("M4A1");
-        Console.WriteLine($"Character select shows {display.name}");
+        Console.WriteLine($"Character select shows {display.name}; sounds: {Sounds()}");
+        display.SetActive(false);
 
         var player = Game.StartRun("M4A1");
-        Console.WriteLine($"Run started: {player.name} as {Game.localBody.name}, in {Game.localBody.currentVehicle?.name ?? "no vehicle"}");
+        Game.Step(1f);
+        var m4a1 = Game.localBody;
+        Console.WriteLine($"Run started: {player.name} as {m4a1.name} in {m4a1.currentVehicle?.name}; buffs: {Buffs(m4a1)}; special stock {m4a1.skillLocator.special.stock}");
+        Console.WriteLine($"Exit at 1 s: {(Game.RequestVehicleExit() ? "granted" : "refused")}");
+        Game.Step(3.5f);
+        Console.WriteLine($"Exit at 4.5 s: {(Game.RequestVehicleExit() ? "granted" : "refused")}");
+        Game.Step(0.1f);
+        var special = m4a1.skillLocator.special;
+        Console.WriteLine($"Out of the pod at {m4a1.transform.position}; buffs: {Buffs(m4a1)}; special stock {special.stock}, recharge {special.rechargeStopwatch:0.#}/{special.finalRechargeInterval:0.#} s");
+
+        var enemy = Game.SpawnEnemy(m4a1.transform.position + m4a1.transform.forward * 20f);
+        Game.controls.aimDirection = (enemy.transform.position - m4a1.inputBank.aimOrigin).normalized;
+        Game.controls.primary = true;
+        Game.Step(1f);
+        Game.controls.primary = false;
+        var hits = enemy.healthComponent.damageTaken;
+        Console.WriteLine($"Held primary 1 s: {BulletAttack.fired.Count} bullets, enemy took {hits.Count} hits of {hits.FirstOrDefault()?.damage:0.##}; rifle {m4a1.skillLocator.primary.stock}/{m4a1.skillLocator.primary.maxStock} rounds");
+        Game.Step(10f);
+        Console.WriteLine($"Sounds: {Sounds()}");
     }
+
+    static string Buffs(CharacterBody body) => string.Join(", ", Enumerable.Range(0, BuffCatalog.buffCount).Select(i => BuffCatalog.GetBuffDef((BuffIndex)i)).Where(body.HasBuff).Select(b => b.name));
+    static string Sounds() => string.Join(", ", AkSoundEngine.posted.Select(p => p.eventName + (p.stopped ? " (stopped)" : "")).Distinct());
 }

@@ -75,13 +75,39 @@ namespace EntityStates
                 : activatorSkillSlot == skillLocator.utility ? inputBank.skill3.down : inputBank.skill4.down);
     }
 
-    public class GenericCharacterMain : BaseState { }
+    /// <summary>The body's main state: turns the input bank into skill activations, sprint and jumps;
+    /// nothing while riding a vehicle.</summary>
+    public class GenericCharacterMain : BaseState
+    {
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (!isAuthority || !inputBank || !characterBody || characterBody.currentVehicle) return;
+            characterBody.isSprinting = inputBank.sprint.down;
+            HandleSkill(skillLocator.primary, inputBank.skill1);
+            HandleSkill(skillLocator.secondary, inputBank.skill2);
+            HandleSkill(skillLocator.utility, inputBank.skill3);
+            HandleSkill(skillLocator.special, inputBank.skill4);
+            if (inputBank.jump.justPressed && characterMotor) characterMotor.Jump(characterBody);
+        }
+
+        static void HandleSkill(GenericSkill skill, InputBankTest.ButtonState button)
+        {
+            if (skill && skill.skillDef && (skill.skillDef.mustKeyPress ? button.justPressed : button.down)) skill.ExecuteIfReady();
+        }
+    }
     public class Idle : EntityState { }
 
     public class SpawnTeleporterState : BaseState
     {
         public static float initialDelay = 0.5f;
         public static string soundString = "Play_UI_teleport_off_map";
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (fixedAge >= initialDelay) outer.SetNextStateToMain();
+        }
     }
 
     /// <summary>Aims while the skill key is held, keeping the point the aim ray meets within

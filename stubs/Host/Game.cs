@@ -19,6 +19,7 @@ namespace StandIn
     public static class Game
     {
         static readonly List<Assembly> pluginAssemblies = new List<Assembly>();
+        static readonly List<GameObject> hostObjects = new List<GameObject>();
         public static CharacterMaster localPlayer { get; private set; }
         public static readonly Dictionary<SkillSlot, SkillIcon> hud = new Dictionary<SkillSlot, SkillIcon>();
 
@@ -37,8 +38,9 @@ namespace StandIn
         {
             ContentManager.LoadContent();
             foreach (var assembly in pluginAssemblies) AchievementManager.RegisterAchievements(assembly);
-            new GameObject("RoR2Application").AddComponent<RoR2Application>();
-            new GameObject("MainMenu").AddComponent<MainMenuController>();
+            hostObjects.AddRange(Engine.SceneObjects().Where(g => g.transform.parent == null));
+            hostObjects.Add(new GameObject("RoR2Application", typeof(RoR2Application)));
+            hostObjects.Add(new GameObject("MainMenu", typeof(MainMenuController)));
             Engine.Step(Time.fixedDeltaTime);
         }
 
@@ -51,9 +53,18 @@ namespace StandIn
         }
 
         /// <summary>Starts a run: a stage with ground nodes, the local player's master with the
-        /// survivor's body seated in its pod, and the HUD's skill icons.</summary>
+        /// survivor's body seated in its pod, and the HUD's skill icons. Whatever an earlier run left
+        /// is gone, and so are the lists of what was seen.</summary>
         public static CharacterMaster StartRun(string survivorName, DifficultyIndex difficulty = DifficultyIndex.Normal, SceneDef sceneDef = null)
         {
+            Engine.ResetScene(hostObjects);
+            Engine.errors.Clear();
+            AkSoundEngine.posted.Clear();
+            BulletAttack.fired.Clear();
+            BlastAttack.fired.Clear();
+            EffectManager.spawned.Clear();
+            RoR2.Audio.PointSoundManager.emitted.Clear();
+            RoR2.Projectile.ProjectileManager.instance.fired.Clear();
             var survivor = SurvivorCatalog.FindSurvivorDef(survivorName);
             var run = new GameObject("Run").AddComponent<Run>();
             run.selectedDifficulty = difficulty;
@@ -109,6 +120,31 @@ namespace StandIn
         }
 
         public static CharacterBody localBody => localPlayer ? localPlayer.GetBody() : null;
+        /// <summary>What the local player holds down and where they aim.</summary>
+        public static PlayerCharacterMasterController controls => localPlayer.GetComponent<PlayerCharacterMasterController>();
+
+        /// <summary>Places a monster body with the given health at the point.</summary>
+        public static CharacterBody SpawnEnemy(Vector3 position, float health = 1000f)
+        {
+            var enemy = new GameObject("EnemyBody");
+            enemy.SetActive(false);
+            enemy.transform.position = position;
+            var body = enemy.AddComponent<CharacterBody>();
+            body.baseMaxHealth = health;
+            body.levelMaxHealth = 0f;
+            body.baseArmor = 0f;
+            enemy.AddComponent<TeamComponent>().teamIndex = TeamIndex.Monster;
+            var healthComponent = enemy.AddComponent<HealthComponent>();
+            enemy.AddComponent<CharacterDeathBehavior>();
+            enemy.AddComponent<CharacterMotor>();
+            var hurtBox = enemy.AddComponent<HurtBox>();
+            hurtBox.healthComponent = healthComponent;
+            hurtBox.radius = 1f;
+            hurtBox.center = Vector3.up;
+            enemy.layer = LayerIndex.entityPrecise.intVal;
+            enemy.SetActive(true);
+            return body;
+        }
 
         /// <summary>Asks the local player's vehicle to let them out.</summary>
         public static bool RequestVehicleExit()

@@ -325,6 +325,14 @@ namespace RoR2
         public bool isGrounded = true;
         public float mass = 100f;
         public int jumpCount;
+        public void Jump(CharacterBody body)
+        {
+            if (jumpCount >= body.maxJumpCount) return;
+            jumpCount++;
+            isGrounded = false;
+            velocity.y = body.jumpPower;
+        }
+
         public void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
         {
             if (isGrounded && !alwaysApply && force.y < mass * 0.1f) force.y = 0f;

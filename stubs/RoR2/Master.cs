@@ -17,7 +17,27 @@ namespace RoR2
         public CharacterMaster ownerMaster;
     }
 
-    public class PlayerCharacterMasterController : MonoBehaviour { }
+    /// <summary>The local player's controls: what the host holds down is pushed into the body's input
+    /// bank every step, as the game does with the player's input.</summary>
+    public class PlayerCharacterMasterController : MonoBehaviour
+    {
+        public bool primary, secondary, utility, special, sprint, jump;
+        public Vector3 aimDirection = Vector3.forward;
+
+        void FixedUpdate()
+        {
+            var body = GetComponent<CharacterMaster>().GetBody();
+            var bank = body ? body.inputBank : null;
+            if (!bank) return;
+            bank.skill1.PushState(primary);
+            bank.skill2.PushState(secondary);
+            bank.skill3.PushState(utility);
+            bank.skill4.PushState(special);
+            bank.sprint.PushState(sprint);
+            bank.jump.PushState(jump);
+            bank.aimDirection = aimDirection;
+        }
+    }
 
     public class CharacterMaster : NetworkBehaviour
     {

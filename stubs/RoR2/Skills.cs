@@ -99,8 +99,30 @@ namespace RoR2
         public float cooldownRemaining => stock >= maxStock ? 0f : Math.Max(0f, finalRechargeInterval - rechargeStopwatch);
         public SkillDef defaultSkillDef => skillFamily?.defaultSkillDef;
 
-        static readonly On.RoR2.GenericSkill.orig_Start start = self => self.AssignSkill();
+        /// <summary>The game's Start fills the stock.</summary>
+        static readonly On.RoR2.GenericSkill.orig_Start start = self => self.stock = self.maxStock;
         public void Start() => On.HookEndpoints.Chain<On.RoR2.GenericSkill.hook_Start, On.RoR2.GenericSkill.orig_Start>(start)(this);
+
+        EntityStateMachine launchedMachine;
+        EntityStates.EntityState launchedState;
+
+        /// <summary>Activates the skill's state in its named state machine when the skill is ready and
+        /// that machine's state can be interrupted at the skill's priority; takes the stock.</summary>
+        public bool ExecuteIfReady()
+        {
+            if (!skillDef || !skillDef.IsReady(this)) return false;
+            var machine = EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
+            if (!machine || !machine.CanInterruptState(skillDef.interruptPriority)) return false;
+            var state = EntityStateCatalog.InstantiateState(skillDef.activationState.stateType);
+            if (state is EntityStates.BaseSkillState skillState) skillState.activatorSkillSlot = this;
+            machine.SetNextState(state);
+            DeductStock(skillDef.stockToConsume);
+            if (skillDef.cancelSprintingOnActivation && characterBody) characterBody.isSprinting = false;
+            if (skillDef.beginSkillCooldownOnSkillEnd) { launchedMachine = machine; launchedState = state; }
+            return true;
+        }
+
+        bool WaitingForSkillEnd => launchedState != null && launchedMachine && (launchedMachine.state == launchedState || launchedMachine.nextStatePending == launchedState);
 
         void AssignSkill()
         {
@@ -132,6 +154,8 @@ namespace RoR2
         void FixedUpdate()
         {
             if (!skillDef || stock >= maxStock) { rechargeStopwatch = 0f; return; }
+            if (WaitingForSkillEnd) return;
+            launchedState = null;
             float dt = Time.fixedDeltaTime;
             if (temporaryCooldownPenalty > 0f)
             {
@@ -188,12 +212,13 @@ namespace RoR2
         public SerializableEntityStateType mainStateType = new SerializableEntityStateType(typeof(Idle));
         public EntityState state { get; private set; }
         EntityState nextState;
+        internal EntityState nextStatePending => nextState;
 
         public CharacterBody commonComponentsBody => GetComponent<CharacterBody>();
 
-        void Awake()
+        void Start()
         {
-            if (state == null && initialStateType.stateType != null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType));
+            if (state == null && nextState == null && initialStateType.stateType != null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType));
         }
 
         public void SetState(EntityState newState)

@@ -145,10 +145,17 @@ namespace RoR2
         }
     }
 
+    /// <summary>Refuses the seat's exit requests until exit is allowed.</summary>
     public class SurvivorPodController : MonoBehaviour
     {
         public Transform cameraBone;
         public bool exitAllowed;
+
+        void Awake() => GetComponent<VehicleSeat>().handleVehicleExitRequestServer.AddCallback(CheckExit);
+        void CheckExit(GameObject passenger, ref bool? result)
+        {
+            if (!exitAllowed) result = false;
+        }
     }
 
     /// <summary>Holds one passenger at seatPosition; an exit request asks handleVehicleExitRequestServer.</summary>

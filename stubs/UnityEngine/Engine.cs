@@ -186,6 +186,12 @@ namespace UnityEngine
         }
         public static bool IsDontDestroyOnLoad(GameObject g) => g != null && dontDestroyOnLoad.Contains(g.transform.root.gameObject);
 
+        /// <summary>Destroys every scene root but the given ones, kept or not.</summary>
+        public static void ResetScene(ICollection<GameObject> keep)
+        {
+            foreach (var g in roots.ToList()) if (!keep.Contains(g)) DestroyNow(g);
+        }
+
         /// <summary>Destroys every scene root that is not kept across scene loads.</summary>
         public static void UnloadScene()
         {

@@ -29,6 +29,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public float radius = 0.5f;
+        public Vector3 center;
+        public Vector3 worldCenter => transform.TransformPoint(center);
         public bool isTrigger;
         public bool enabled = true;
     }
@@ -73,7 +75,7 @@ namespace UnityEngine
         /// <summary>Every enabled collider in the scene whose sphere overlaps this one.</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = ~0, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
             => Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0
-                && (c.transform.position - position).magnitude <= radius + c.radius).ToArray();
+                && (c.worldCenter - position).magnitude <= radius + c.radius).ToArray();
     }
 
     public class Texture : Object { }

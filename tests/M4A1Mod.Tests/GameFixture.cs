@@ -38,6 +38,23 @@ namespace M4A1Mod.Tests
             }
         }
 
+        /// <summary>A new run as M4A1, played through the pod intro until she is out.</summary>
+        public static CharacterBody StartRunOutOfPod()
+        {
+            Load();
+            Game.StartRun("M4A1");
+            Game.Step(4.2f);
+            Assert.True(Game.RequestVehicleExit());
+            Game.Step(0.2f);
+            return Game.localBody;
+        }
+
+        /// <summary>Sets a config entry as the options menu would, for the rest of the test.</summary>
+        public static BepInEx.Configuration.ConfigEntry<T> Setting<T>(string section, string key) =>
+            M4A1Plugin.instance.Config.Bind(section, key, default(T), "");
+
+        public static bool Playing(string eventName) => AkSoundEngine.posted.Exists(p => p.eventName == eventName && !p.stopped);
+
         /// <summary>Runs the example host in its own process, for config read at load time.</summary>
         public static string RunExample(params string[] args)
         {
