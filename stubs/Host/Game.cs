@@ -55,7 +55,7 @@ namespace StandIn
         /// <summary>Starts a run: a stage with ground nodes, the local player's master with the
         /// survivor's body seated in its pod, and the HUD's skill icons. Whatever an earlier run left
         /// is gone, and so are the lists of what was seen.</summary>
-        public static CharacterMaster StartRun(string survivorName, DifficultyIndex difficulty = DifficultyIndex.Normal, SceneDef sceneDef = null)
+        public static CharacterMaster StartRun(string survivorName, DifficultyIndex difficulty = DifficultyIndex.Normal, SceneDef sceneDef = null, Dictionary<SkillSlot, int> loadout = null)
         {
             Engine.ResetScene(hostObjects);
             Engine.errors.Clear();
@@ -71,7 +71,8 @@ namespace StandIn
             UnityEngine.Object.DontDestroyOnLoad(run.gameObject);
             var masterObject = new GameObject("PlayerMaster(Clone)");
             masterObject.AddComponent<Inventory>();
-            masterObject.AddComponent<PlayerCharacterMasterController>();
+            var controller = masterObject.AddComponent<PlayerCharacterMasterController>();
+            foreach (var choice in loadout ?? new Dictionary<SkillSlot, int>()) controller.loadout[choice.Key] = choice.Value;
             localPlayer = masterObject.AddComponent<CharacterMaster>();
             localPlayer.teamIndex = TeamIndex.Player;
             localPlayer.bodyPrefab = survivor.bodyPrefab;

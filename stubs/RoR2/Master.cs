@@ -22,6 +22,8 @@ namespace RoR2
     public class PlayerCharacterMasterController : MonoBehaviour
     {
         public bool primary, secondary, utility, special, sprint, jump;
+        /// <summary>The chosen variant per slot, given to each body this master spawns.</summary>
+        public readonly Dictionary<SkillSlot, int> loadout = new Dictionary<SkillSlot, int>();
         public Vector3 aimDirection = Vector3.forward;
 
         void FixedUpdate()
@@ -69,7 +71,16 @@ namespace RoR2
             var team = obj.GetComponent<TeamComponent>();
             if (team) team.teamIndex = teamIndex;
             body.RecalculateStats();
-            if (GetComponent<PlayerCharacterMasterController>()) AchievementManager.LocalBodyChanged(body);
+            var player = GetComponent<PlayerCharacterMasterController>();
+            if (player)
+            {
+                foreach (var choice in player.loadout)
+                {
+                    var skill = body.skillLocator.GetSkill(choice.Key);
+                    skill.SetBaseSkill(skill.skillFamily.variants[choice.Value].skillDef);
+                }
+                AchievementManager.LocalBodyChanged(body);
+            }
             return body;
         }
 
