@@ -95,7 +95,7 @@ namespace RoR2
         public CharacterBody characterBody => GetComponent<CharacterBody>();
         public int maxStock => skillDef ? skillDef.baseMaxStock : 0;
         public float baseRechargeInterval => skillDef ? skillDef.baseRechargeInterval : 0f;
-        public float finalRechargeInterval => Math.Max(0.5f, baseRechargeInterval * cooldownScale);
+        public float finalRechargeInterval => baseRechargeInterval * cooldownScale;
         public float cooldownRemaining => stock >= maxStock ? 0f : Math.Max(0f, finalRechargeInterval - rechargeStopwatch);
         public SkillDef defaultSkillDef => skillFamily?.defaultSkillDef;
 
