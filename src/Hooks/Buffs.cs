@@ -133,7 +133,8 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                     On.RoR2.CharacterBody.OnBuffFinalStackLost += BuffToLostParticle(
                         particle.index, 
                         particle.name, 
-                        particle.particleSystemName
+                        particle.particleSystemName,
+                        particle.parent
                     );
                 }        
             }
@@ -160,14 +161,15 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
             private static On.RoR2.CharacterBody.hook_OnBuffFinalStackLost BuffToLostParticle(
                 System.Func<BuffIndex> index,
                 string particleName,
-                string particleSystemName
+                string particleSystemName,
+                System.Func<CharacterBody, GameObject> parent
             ) => (orig, self, buffDef) =>
             {
                 if (index() == buffDef.buffIndex)
                 {
-                    // The clone is looked up by name among the model transform's direct children.
-                    // If none is found, removal falls through to orig.
-                    Transform particleTransform = self?.modelLocator?.modelTransform?.Find(particleName);
+                    // The clone is looked up by name among the direct children of the object it was
+                    // put under. If none is found, removal falls through to orig.
+                    Transform particleTransform = parent(self)?.transform.Find(particleName);
                     if (particleTransform == null)
                     {
                         orig(self, buffDef);

@@ -12,12 +12,13 @@ namespace UnityEngine
     public static class Engine
     {
         static readonly List<GameObject> roots = new List<GameObject>();
+        static readonly HashSet<GameObject> rootSet = new HashSet<GameObject>();
         static readonly HashSet<GameObject> dontDestroyOnLoad = new HashSet<GameObject>();
         static readonly HashSet<Behaviour> awoken = new HashSet<Behaviour>(), enabledCalled = new HashSet<Behaviour>(), started = new HashSet<Behaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(MonoBehaviour owner, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object target, float due)> pendingDestroys = new List<(Object, float)>();
-        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string), Action<Component>> methodCache = new Dictionary<(Type, string), Action<Component>>();
         internal static bool creatingPrefab;
 
         /// <summary>Exceptions thrown by lifecycle calls, coroutines and invokes; Unity logs them and goes on.</summary>
@@ -35,13 +36,15 @@ namespace UnityEngine
             Time.deltaTime = Time.fixedDeltaTime;
             Time.time += Time.fixedDeltaTime;
             Time.fixedTime = Time.time;
-            foreach (var b in LiveBehaviours().Where(b => !started.Contains(b)).ToList())
+            var live = LiveBehaviours();
+            foreach (var b in live.Where(b => !started.Contains(b)).ToList())
             {
                 started.Add(b);
                 Call(b, "Start");
             }
-            foreach (var b in LiveBehaviours().ToList()) if (IsLive(b)) Call(b, "FixedUpdate");
-            foreach (var b in LiveBehaviours().ToList()) if (IsLive(b)) Call(b, "Update");
+            live = LiveBehaviours();
+            foreach (var b in live) if (IsLive(b)) Call(b, "FixedUpdate");
+            foreach (var b in live) if (IsLive(b)) Call(b, "Update");
             foreach (var co in coroutines.ToList()) Advance(co);
             coroutines.RemoveAll(c => c.done);
             foreach (var inv in invokes.Where(i => i.due <= Time.time + 1e-5f).ToList())
@@ -49,7 +52,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (inv.owner) Call(inv.owner, inv.method);
             }
-            foreach (var b in LiveBehaviours().ToList()) if (IsLive(b)) Call(b, "LateUpdate");
+            foreach (var b in live) if (IsLive(b)) Call(b, "LateUpdate");
             foreach (var d in pendingDestroys.Where(d => d.due <= Time.time + 1e-5f).ToList())
             {
                 pendingDestroys.Remove(d);
@@ -58,29 +61,60 @@ namespace UnityEngine
         }
 
         static bool IsLive(Behaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy && b.gameObject.inScene;
-        static IEnumerable<Behaviour> LiveBehaviours() => SceneObjects().SelectMany(g => g.components).OfType<Behaviour>().Where(IsLive);
+
+        /// <summary>Enabled behaviours on active objects in the scene, in hierarchy order.</summary>
+        static List<Behaviour> LiveBehaviours()
+        {
+            var live = new List<Behaviour>();
+            foreach (var g in ActiveSceneObjects())
+                foreach (var c in g.components)
+                    if (c is Behaviour b && !b.destroyed && b.enabled) live.Add(b);
+            return live;
+        }
+
+        static List<GameObject> ActiveSceneObjects()
+        {
+            var found = new List<GameObject>();
+            var stack = new Stack<Transform>();
+            for (int i = roots.Count - 1; i >= 0; i--) if (roots[i].activeSelf) stack.Push(roots[i].transform);
+            while (stack.Count > 0)
+            {
+                var t = stack.Pop();
+                found.Add(t.gameObject);
+                for (int i = t.children.Count - 1; i >= 0; i--) if (t.children[i].gameObject.activeSelf) stack.Push(t.children[i]);
+            }
+            return found;
+        }
 
         public static IEnumerable<GameObject> SceneObjects() => roots.ToList().SelectMany(r => r.transform.SelfAndDescendants()).Select(t => t.gameObject);
-        internal static IEnumerable<Component> SceneComponents() => SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed);
+        internal static IEnumerable<Component> SceneComponents() => ActiveSceneObjects().SelectMany(g => g.components).Where(c => !c.destroyed);
 
-        internal static void AddRoot(GameObject g) { if (!roots.Contains(g)) roots.Add(g); }
-        internal static void RemoveRoot(GameObject g) => roots.Remove(g);
-        internal static bool IsSceneRoot(GameObject g) => roots.Contains(g);
+        internal static void AddRoot(GameObject g) { if (rootSet.Add(g)) roots.Add(g); }
+        internal static void RemoveRoot(GameObject g) { if (rootSet.Remove(g)) roots.Remove(g); }
+        internal static bool IsSceneRoot(GameObject g) => rootSet.Contains(g);
 
-        static MethodInfo Find(Type type, string name)
+        /// <summary>The named parameterless method of the type or its bases (private ones too), compiled once.</summary>
+        static Action<Component> Find(Type type, string name)
         {
-            if (methodCache.TryGetValue((type, name), out var m)) return m;
+            if (methodCache.TryGetValue((type, name), out var call)) return call;
+            MethodInfo m = null;
             for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            return methodCache[(type, name)] = m;
+            if (m != null)
+            {
+                var self = System.Linq.Expressions.Expression.Parameter(typeof(Component));
+                call = System.Linq.Expressions.Expression.Lambda<Action<Component>>(
+                    System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(self, m.DeclaringType), m), self).Compile();
+            }
+            return methodCache[(type, name)] = call;
         }
 
         static void Call(Component c, string name)
         {
-            var m = Find(c.GetType(), name);
-            if (m == null) return;
-            try { m.Invoke(c, null); }
-            catch (TargetInvocationException e) { Report(e.InnerException); }
+            var call = Find(c.GetType(), name);
+            if (call == null) return;
+            try { call(c); }
+            catch (Exception e) { Report(e); }
         }
 
         static void Report(Exception e)
@@ -155,7 +189,7 @@ namespace UnityEngine
                 foreach (var t in g.transform.SelfAndDescendants().Reverse().ToList())
                     foreach (var c in t.gameObject.components.ToList()) DestroyComponent(c);
                 g.transform.GetParent()?.children.Remove(g.transform);
-                roots.Remove(g);
+                RemoveRoot(g);
                 dontDestroyOnLoad.Remove(g);
                 foreach (var t in g.transform.SelfAndDescendants().ToList()) t.gameObject.destroyed = true;
             }
