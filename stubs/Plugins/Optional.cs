@@ -78,8 +78,19 @@ namespace EmotesAPI
 
         public static void CreateNameTokenSpritePair(string nameToken, Sprite sprite) => nameTokenSprites[nameToken] = sprite;
 
-        /// <summary>Raised by the host when the local player opens the wheel.</summary>
-        public static void PullUpWheel(BoneMapper localMapper) => emoteWheelPulledUp?.Invoke(null, localMapper);
+        /// <summary>Called by the host when the local player opens the wheel: shows the wheel (made once,
+        /// its "Center" child holding an image) and tells the listeners.</summary>
+        public static EmoteWheel PullUpWheel(BoneMapper localMapper)
+        {
+            var wheel = Object.FindObjectOfType<EmoteWheel>();
+            if (!wheel)
+            {
+                wheel = new GameObject("EmoteWheel").AddComponent<EmoteWheel>();
+                new GameObject("Center").AddComponent<UnityEngine.UI.Image>().transform.SetParent(wheel.transform);
+            }
+            emoteWheelPulledUp?.Invoke(wheel.transform.Find("Center").GetComponent<UnityEngine.UI.Image>().sprite, localMapper);
+            return wheel;
+        }
     }
 }
 

@@ -243,14 +243,16 @@ namespace RoR2
             BuffCatalog.Set(gameBuffs.Values.Concat(packs.SelectMany(p => p.buffDefs.ToArray())).ToArray());
             EquipmentCatalog.Set(packs.SelectMany(p => p.equipmentDefs.ToArray()).ToArray());
             SkillCatalog.Set(packs.SelectMany(p => p.skillDefs.ToArray()).ToArray(), packs.SelectMany(p => p.skillFamilies.ToArray()).ToArray());
-            BodyCatalog.Set(packs.SelectMany(p => p.bodyPrefabs.ToArray()).ToArray());
+            // The game's own survivor Commando, so a run can be played as someone else.
+            var commando = new SurvivorDef { cachedName = "Commando", bodyPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody") };
+            BodyCatalog.Set(new[] { commando.bodyPrefab }.Concat(packs.SelectMany(p => p.bodyPrefabs.ToArray())).ToArray());
             MasterCatalog.Set(packs.SelectMany(p => p.masterPrefabs.ToArray()).ToArray());
             ProjectileCatalogStub.Set(packs.SelectMany(p => p.projectilePrefabs.ToArray()).ToArray());
             EffectCatalog.Set(packs.SelectMany(p => p.effectDefs.ToArray()).ToArray());
             NetworkSoundEventCatalog.Set(packs.SelectMany(p => p.networkSoundEventDefs.ToArray()).ToArray());
             UnlockableCatalog.Set(packs.SelectMany(p => p.unlockableDefs.ToArray()).ToArray());
             EntityStateCatalog.Set(packs.SelectMany(p => p.entityStateTypes.ToArray()).ToArray());
-            SurvivorCatalog.Set(packs.SelectMany(p => p.survivorDefs.ToArray()).ToArray());
+            SurvivorCatalog.Set(new[] { commando }.Concat(packs.SelectMany(p => p.survivorDefs.ToArray())).ToArray());
         }
     }
 
