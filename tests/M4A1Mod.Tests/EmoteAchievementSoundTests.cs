@@ -1,5 +1,6 @@
 using System.Linq;
 using EmotesAPI;
+using R2API.Networking.Interfaces;
 using M4A1Mod.Survivors.M4A1;
 using M4A1Mod.Survivors.M4A1.Achievements;
 using RoR2;
@@ -80,6 +81,12 @@ namespace M4A1Mod.Tests
                 Game.controls.utility = false;
                 Assert.Contains(AkSoundEngine.posted, p => p.eventName == "m4a1_equip_particle_cannon" && p.gameObject == body.gameObject);
                 Assert.DoesNotContain(AkSoundEngine.posted, p => p.eventName?.StartsWith("m4a1_quote") == true);
+
+                // A server with voicelines on still sends quotes; this client drops them.
+                new Survivors.M4A1.Networking.PlaySoundNetworkRequest(body.netId, "m4a1_quote_begin").Send(R2API.Networking.NetworkDestination.Clients);
+                new Survivors.M4A1.Networking.PlaySoundNetworkRequest(body.netId, "m4a1_grenade_throw").Send(R2API.Networking.NetworkDestination.Clients);
+                Assert.DoesNotContain(AkSoundEngine.posted, p => p.eventName?.StartsWith("m4a1_quote") == true);
+                Assert.Contains(AkSoundEngine.posted, p => p.eventName == "m4a1_grenade_throw" && p.gameObject == body.gameObject);
             }
             finally { voicelines.Value = true; }
         }
