@@ -110,8 +110,8 @@ namespace EntityStates
         }
     }
 
-    /// <summary>Aims while the skill key is held, keeping the point the aim ray meets within
-    /// maxDistance; on release fires the projectile and ends.</summary>
+    /// <summary>Aims while the skill key is held, keeping the point where the aim ray meets the ground
+    /// within maxDistance (else the ray's point at maxDistance); on release fires the projectile and ends.</summary>
     public abstract class AimThrowableBase : BaseSkillState
     {
         public struct TrajectoryInfo
@@ -155,7 +155,7 @@ namespace EntityStates
         void UpdateTrajectoryInfo()
         {
             Ray aim = GetAimRay();
-            currentTrajectoryInfo.hitPoint = Physics.SphereCast(aim.origin, rayRadius, aim.direction, out RaycastHit hit, maxDistance, LayerIndex.world.mask)
+            currentTrajectoryInfo.hitPoint = Physics.Raycast(aim.origin, aim.direction, out RaycastHit hit, maxDistance, LayerIndex.world.mask)
                 ? hit.point : aim.GetPoint(maxDistance);
         }
 

@@ -60,6 +60,7 @@ namespace StandIn
             Engine.ResetScene(hostObjects);
             Engine.errors.Clear();
             AkSoundEngine.posted.Clear();
+            AkSoundEngine.rtpcValues.Clear();
             BulletAttack.fired.Clear();
             BlastAttack.fired.Clear();
             EffectManager.spawned.Clear();

@@ -344,22 +344,6 @@ namespace RoR2
         public static float CalculateInitialYSpeed(float timeToTarget, float destinationYOffset) =>
             (destinationYOffset - 0.5f * Physics.gravity.y * timeToTarget * timeToTarget) / timeToTarget;
     }
-
-    /// <summary>Applies its buff for buffDuration to its team (or to the others when inverted) within
-    /// radius every interval, until it expires.</summary>
-    public class BuffWard : MonoBehaviour
-    {
-        public float radius;
-        public float interval = 1f;
-        public Transform rangeIndicator;
-        public BuffDef buffDef;
-        public float buffDuration;
-        public bool invertTeamFilter;
-        public bool floorWard;
-        public bool expires;
-        public float expireDuration;
-        public bool animateRadius;
-    }
 }
 
 namespace RoR2.Audio
