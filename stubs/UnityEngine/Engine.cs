@@ -31,8 +31,11 @@ namespace UnityEngine
             for (int i = 0; i < steps; i++) Tick();
         }
 
+        static int step;
+
         static void Tick()
         {
+            step++;
             Time.deltaTime = Time.fixedDeltaTime;
             Time.time += Time.fixedDeltaTime;
             Time.fixedTime = Time.time;
@@ -247,7 +250,7 @@ namespace UnityEngine
         {
             if (co.done) return;
             if (!co.owner || !co.owner.gameObject.activeInHierarchy) { co.done = true; return; }
-            if (Time.time + 1e-5f < co.waitUntil) return;
+            if (co.yieldedStep == step || Time.time + 1e-5f < co.waitUntil) return;
             while (co.stack.Count > 0)
             {
                 bool moved;
@@ -257,6 +260,7 @@ namespace UnityEngine
                 object current = co.stack.Peek().Current;
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 if (current is WaitForSeconds w) co.waitUntil = Time.time + w.seconds;
+                co.yieldedStep = step;
                 return;
             }
             co.done = true;

@@ -237,6 +237,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal float waitUntil;
+        internal int yieldedStep = -1;
         internal bool done;
     }
     public sealed class WaitForSeconds : YieldInstruction

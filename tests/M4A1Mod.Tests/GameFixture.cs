@@ -50,8 +50,11 @@ namespace M4A1Mod.Tests
         }
 
         /// <summary>Sets a config entry as the options menu would, for the rest of the test.</summary>
-        public static BepInEx.Configuration.ConfigEntry<T> Setting<T>(string section, string key) =>
-            M4A1Plugin.instance.Config.Bind(section, key, default(T), "");
+        public static BepInEx.Configuration.ConfigEntry<T> Setting<T>(string section, string key)
+        {
+            Load();
+            return M4A1Plugin.instance.Config.Bind(section, key, default(T), "");
+        }
 
         public static bool Playing(string eventName) => AkSoundEngine.posted.Exists(p => p.eventName == eventName && !p.stopped);
 

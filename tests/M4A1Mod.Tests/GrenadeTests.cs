@@ -109,11 +109,13 @@ namespace M4A1Mod.Tests
                 Game.Step(1f);
                 Assert.Contains(BlastAttack.fired, b => b.attacker == copy.gameObject && (b.position - near.transform.position).magnitude < 1.5f);
 
-                // A negative minimum counts as 0, and the maximum is raised to it: the copy throws at once.
+                // A negative minimum counts as 0, and the maximum is raised to it: the copy throws on
+                // the next step (a negative wait would end its stagger before it could throw).
                 min.Value = max.Value = -1f;
                 body.skillLocator.secondary.SetBaseSkill(SkillDefs.explosiveGrenade);
                 Hold();
                 for (int i = 0; i < 10 && Thrown(body) == 1; i++) Game.Step(Time.fixedDeltaTime);
+                Game.Step(Time.fixedDeltaTime);
                 Assert.Equal(new[] { 2, 2 }, new[] { Thrown(body), Thrown(copy) });
                 Assert.Empty(Engine.errors);
             }
