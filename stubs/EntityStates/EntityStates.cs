@@ -75,8 +75,8 @@ namespace EntityStates
                 : activatorSkillSlot == skillLocator.utility ? inputBank.skill3.down : inputBank.skill4.down);
     }
 
-    /// <summary>The body's main state: turns the input bank into skill activations, sprint and jumps;
-    /// nothing while riding a vehicle.</summary>
+    /// <summary>The body's main state: turns the input bank into movement, skill activations, sprint
+    /// and jumps; nothing while riding a vehicle.</summary>
     public class GenericCharacterMain : BaseState
     {
         public override void FixedUpdate()
@@ -84,6 +84,7 @@ namespace EntityStates
             base.FixedUpdate();
             if (!isAuthority || !inputBank || !characterBody || characterBody.currentVehicle) return;
             characterBody.isSprinting = inputBank.sprint.down;
+            if (characterMotor) characterMotor.moveDirection = inputBank.moveVector;
             HandleSkill(skillLocator.primary, inputBank.skill1);
             HandleSkill(skillLocator.secondary, inputBank.skill2);
             HandleSkill(skillLocator.utility, inputBank.skill3);

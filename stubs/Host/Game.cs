@@ -146,6 +146,15 @@ namespace StandIn
             return body;
         }
 
+        /// <summary>Places a monster driven by its AI: a master from the given prefab with its body at the point.</summary>
+        public static CharacterMaster SpawnMonster(GameObject masterPrefab, Vector3 position)
+        {
+            var master = Object.Instantiate(masterPrefab).GetComponent<CharacterMaster>();
+            master.teamIndex = TeamIndex.Monster;
+            master.SpawnBody(position, Quaternion.identity);
+            return master;
+        }
+
         /// <summary>Asks the local player's vehicle to let them out.</summary>
         public static bool RequestVehicleExit()
         {

@@ -85,23 +85,54 @@ namespace EmotesAPI
 
 namespace AncientScepter
 {
+    /// <summary>Adds the scepter item to the game's items and looks for it in every inventory that
+    /// changes and every body that starts.</summary>
     [BepInPlugin("com.DestroyedClone.AncientScepter", "StandaloneAncientScepter", "1.0.0")]
-    public class AncientScepterPlugin : BaseUnityPlugin { }
+    public class AncientScepterPlugin : BaseUnityPlugin
+    {
+        void Awake()
+        {
+            Catalogs.AddGameItem(AncientScepterItem.instance.ItemDef);
+            Inventory.onInventoryChangedGlobal += AncientScepterItem.instance.UpdateUpgrades;
+            CharacterBody.onBodyStartGlobal += body => { if (body.inventory) AncientScepterItem.instance.UpdateUpgrades(body.inventory); };
+        }
+    }
 
     public abstract class ItemBase<T> where T : ItemBase<T>, new()
     {
         public static T instance = new T();
+        public ItemDef ItemDef;
     }
 
-    /// <summary>Holds the registered upgrades; a body holding the scepter item gets the upgraded skill
-    /// in place of the one it replaces.</summary>
+    /// <summary>Holds the registered upgrades; a body of the registered name holding the scepter item
+    /// gets the upgraded skill over each slot whose skill it replaces, and loses it with the item.</summary>
     public class AncientScepterItem : ItemBase<AncientScepterItem>
     {
         public readonly List<(SkillDef replacing, string bodyName, SkillDef target)> skills = new List<(SkillDef, string, SkillDef)>();
+        public AncientScepterItem() { ItemDef = new ItemDef { name = "AncientScepter", tier = ItemTier.Tier3 }; }
+
         public bool RegisterScepterSkill(SkillDef replacingDef, string targetBodyName, SkillDef targetDef)
         {
             skills.Add((replacingDef, targetBodyName, targetDef));
             return true;
+        }
+
+        internal void UpdateUpgrades(Inventory inventory)
+        {
+            var master = inventory.GetComponent<CharacterMaster>();
+            var body = master ? master.GetBody() : null;
+            if (!body || !body.skillLocator) return;
+            bool held = inventory.GetItemCountEffective(ItemDef) > 0;
+            foreach (var (replacing, bodyName, target) in skills)
+            {
+                if (body.bodyIndex != BodyCatalog.FindBodyIndex(bodyName)) continue;
+                foreach (var slot in body.skillLocator.allSkills)
+                {
+                    if (slot.baseSkill != target) continue;
+                    if (held) slot.SetSkillOverride(this, replacing, GenericSkill.SkillOverridePriority.Upgrade);
+                    else slot.UnsetSkillOverride(this, replacing, GenericSkill.SkillOverridePriority.Upgrade);
+                }
+            }
         }
     }
 }

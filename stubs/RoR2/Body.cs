@@ -84,7 +84,10 @@ namespace RoR2
         public Vector3 footPosition => transform.position;
         public bool isPlayerControlled => master && master.GetComponent<PlayerCharacterMasterController>();
 
+        public static event Action<CharacterBody> onBodyStartGlobal;
+
         void Awake() => RecalculateStats();
+        void Start() => onBodyStartGlobal?.Invoke(this);
 
         void FixedUpdate()
         {
@@ -319,18 +322,41 @@ namespace RoR2
         public Ray GetAimRay() => new Ray(aimOrigin, aimDirection);
     }
 
+    /// <summary>Moves its body by velocity each step: the horizontal velocity turns toward moveDirection
+    /// times the body's speed at its acceleration; above the ground (y = 0) gravity pulls it down;
+    /// landing resets the jump count. Still while its body rides a vehicle.</summary>
     public class CharacterMotor : MonoBehaviour
     {
         public Vector3 velocity;
-        public bool isGrounded = true;
+        public Vector3 moveDirection;
         public float mass = 100f;
         public int jumpCount;
+        public bool isGrounded => transform.position.y <= 0f && velocity.y <= 0f;
+
         public void Jump(CharacterBody body)
         {
             if (jumpCount >= body.maxJumpCount) return;
             jumpCount++;
-            isGrounded = false;
             velocity.y = body.jumpPower;
+        }
+
+        void FixedUpdate()
+        {
+            var body = GetComponent<CharacterBody>();
+            if (!body || body.currentVehicle) return;
+            float dt = Time.fixedDeltaTime, step = body.acceleration * dt;
+            Vector3 flat = new Vector3(velocity.x, 0f, velocity.z);
+            Vector3 change = moveDirection * (body.isSprinting ? body.sprintSpeed : body.moveSpeed) - flat;
+            flat += change.magnitude <= step ? change : change.normalized * step;
+            velocity = new Vector3(flat.x, isGrounded ? 0f : velocity.y + Physics.gravity.y * dt, flat.z);
+            Vector3 position = transform.position + velocity * dt;
+            if (position.y <= 0f)
+            {
+                position.y = 0f;
+                velocity.y = Math.Max(0f, velocity.y);
+                jumpCount = 0;
+            }
+            transform.position = position;
         }
 
         public void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)

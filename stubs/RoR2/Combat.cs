@@ -67,6 +67,7 @@ namespace RoR2
         public CharacterBody body => GetComponent<CharacterBody>();
         public bool alive => health > 0f || health == -1f;
         public float fullHealth => body ? body.maxHealth : 0f;
+        public float combinedHealthFraction => health == -1f ? 1f : health / fullHealth;
         public readonly List<DamageInfo> damageTaken = new List<DamageInfo>();
 
         void Start() { if (health == -1f) health = fullHealth; }

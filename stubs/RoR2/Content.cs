@@ -235,6 +235,8 @@ namespace RoR2
         }
 
         internal static ItemDef GameItem(string name) => gameItems[name];
+        /// <summary>An item another plug-in adds before content loads.</summary>
+        internal static void AddGameItem(ItemDef def) => gameItems[def.name] = def;
         internal static BuffDef GameBuff(string name) => gameBuffs[name];
 
         internal static void Fill(List<ContentPack> packs)
