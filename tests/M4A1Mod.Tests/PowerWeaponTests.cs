@@ -58,6 +58,26 @@ namespace M4A1Mod.Tests
         }
 
         [Fact]
+        public void ParticleCannonPushesHerBackMoreInTheAir()
+        {
+            var m4a1 = OutOfPodWith(0);
+            Press(b => Game.controls.utility = b);
+            Game.controls.aimDirection = Vector3.forward;
+            float PushBack()
+            {
+                float start = m4a1.transform.position.z;
+                Press(b => Game.controls.primary = b);
+                Game.Step(0.4f);
+                return start - m4a1.transform.position.z;
+            }
+            float grounded = PushBack();
+            Game.Step(2f);
+            m4a1.transform.position = new Vector3(0f, 40f, 0f);
+            float airborne = PushBack();
+            Assert.True(grounded > 0.05f && airborne > 5f * grounded, $"grounded {grounded}, airborne {airborne}");
+        }
+
+        [Fact]
         public void MinigunWindsUpFiresVolleysAndBurstsWhenTheBuffEnds()
         {
             var m4a1 = OutOfPodWith(1);

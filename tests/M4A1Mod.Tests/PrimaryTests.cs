@@ -42,6 +42,22 @@ namespace M4A1Mod.Tests
         }
 
         [Fact]
+        public void CopiesDealTheDummyPercentageTaggedSpecial()
+        {
+            var m4a1 = GameFixture.StartRunOutOfPod();
+            m4a1.skillLocator.special.stock = 1;
+            Game.controls.special = true;
+            Game.Step(0.1f);
+            Game.controls.special = false;
+            var enemy = Game.SpawnEnemy(m4a1.transform.position + Vector3.forward * 12f, 100000f);
+            Game.Step(4f);
+            var fromCopy = enemy.healthComponent.damageTaken.Where(d => d.attacker != m4a1.gameObject && d.damageType.damageType == DamageType.Generic).ToList();
+            Assert.NotEmpty(fromCopy);
+            Assert.All(fromCopy, d => Assert.Equal(4f * (d.crit ? 2f : 1f), d.damage, 3));
+            Assert.All(fromCopy, d => Assert.Equal(DamageSource.Primary | DamageSource.Special, d.damageType.damageSource));
+        }
+
+        [Fact]
         public void ShotgunFiresNinePelletsWithFalloffAndReloadsShellsAfterThePenalty()
         {
             GameFixture.Load();
