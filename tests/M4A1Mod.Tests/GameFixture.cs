@@ -38,11 +38,11 @@ namespace M4A1Mod.Tests
             }
         }
 
-        /// <summary>A new run as M4A1, played through the pod intro until she is out.</summary>
-        public static CharacterBody StartRunOutOfPod()
+        /// <summary>A new run as M4A1 (with the given variant per slot), played through the pod intro until she is out.</summary>
+        public static CharacterBody StartRunOutOfPod(SkillSlot slot = SkillSlot.None, int variant = 0)
         {
             Load();
-            Game.StartRun("M4A1");
+            Game.StartRun("M4A1", loadout: slot == SkillSlot.None ? null : new System.Collections.Generic.Dictionary<SkillSlot, int> { [slot] = variant });
             Game.Step(4.2f);
             Assert.True(Game.RequestVehicleExit());
             Game.Step(0.2f);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using M4A1Mod.Survivors.M4A1;
 using RoR2;
@@ -10,15 +9,7 @@ namespace M4A1Mod.Tests
 {
     public class PowerWeaponTests
     {
-        static CharacterBody OutOfPodWith(int utilityVariant)
-        {
-            GameFixture.Load();
-            Game.StartRun("M4A1", loadout: new Dictionary<SkillSlot, int> { [SkillSlot.Utility] = utilityVariant });
-            Game.Step(4.2f);
-            Game.RequestVehicleExit();
-            Game.Step(0.2f);
-            return Game.localBody;
-        }
+        static CharacterBody OutOfPodWith(int utilityVariant) => GameFixture.StartRunOutOfPod(SkillSlot.Utility, utilityVariant);
 
         static void Press(System.Action<bool> button)
         {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using M4A1Mod.Survivors.M4A1;
 using RoR2;
@@ -60,12 +59,7 @@ namespace M4A1Mod.Tests
         [Fact]
         public void ShotgunFiresNinePelletsWithFalloffAndReloadsShellsAfterThePenalty()
         {
-            GameFixture.Load();
-            Game.StartRun("M4A1", loadout: new Dictionary<SkillSlot, int> { [SkillSlot.Primary] = 1 });
-            Game.Step(4.2f);
-            Game.RequestVehicleExit();
-            Game.Step(0.2f);
-            var m4a1 = Game.localBody;
+            var m4a1 = GameFixture.StartRunOutOfPod(SkillSlot.Primary, 1);
             var shotgun = m4a1.skillLocator.primary;
             Assert.Same(SkillDefs.shotgun, shotgun.skillDef);
             var near = AimAtEnemy(m4a1, 4f);
