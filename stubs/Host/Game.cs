@@ -1,8 +1,8 @@
 // Stand-in for the game's own flow, driven by a host program (the example or a test): load the
 // plug-ins (the chainloader), load content into the catalogs, raise the main menu, show a character
 // select display, start a run with the local player in the survivor's drop pod, place enemies, press
-// inputs and step time. The stand-in has no scenes: a stage is a Stage, a SceneInfo with a ring of
-// ground nodes and the flat ground plane.
+// inputs, step time and go on to the next stage. The stand-in has no scenes: a stage is a Stage, a
+// SceneInfo with rings of ground nodes and the flat ground plane.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -94,7 +94,9 @@ namespace StandIn
             for (int ring = 1; ring <= 12; ring++)
                 for (int a = 0; a < 12; a++)
                     info.groundNodes.positions.Add(Quaternion.Euler(0f, a * 30f, 0f) * new Vector3(0f, 0f, ring * 5f));
-            var body = localPlayer.Respawn(Vector3.zero, Quaternion.identity);
+            stage.RespawnAllNPCs();
+            stage.RespawnCharacter(localPlayer);
+            var body = localPlayer.GetBody();
             if (inPod && body.preferredPodPrefab)
             {
                 var pod = Object.Instantiate(body.preferredPodPrefab, Vector3.zero, Quaternion.identity);
@@ -102,6 +104,14 @@ namespace StandIn
             }
             BuildHud(body);
             Engine.Step(Time.fixedDeltaTime);
+        }
+
+        /// <summary>Goes on to a new stage: the scene is unloaded but for what is kept across loads (the
+        /// run, the masters), the NPC masters come back and then the local player, out of any pod.</summary>
+        public static void AdvanceStage(SceneDef sceneDef = null)
+        {
+            Engine.UnloadScene();
+            NewStage(sceneDef ?? ScriptableObject.CreateInstance<SceneDef>(), false);
         }
 
         static void BuildHud(CharacterBody body)

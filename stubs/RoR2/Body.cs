@@ -373,14 +373,19 @@ namespace RoR2
         public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
         public bool dead;
 
-        /// <summary>Tells the master its body died, then removes the body.</summary>
+        /// <summary>Tells the master its body died; the corpse, its hurt boxes off, stays 4 s.</summary>
         public void OnDeath()
         {
             if (dead) return;
             dead = true;
+            foreach (var hurtBox in GetComponentsInChildren<HurtBox>(true)) hurtBox.enabled = false;
             var body = GetComponent<CharacterBody>();
-            if (body && body.master) body.master.OnBodyDeath(body);
-            Destroy(gameObject);
+            if (body && body.master)
+            {
+                body.master.lostBodyToDeath = true;
+                body.master.OnBodyDeath(body);
+            }
+            Destroy(gameObject, 4f);
         }
     }
 }

@@ -173,7 +173,7 @@ namespace RoR2
                 float range = maxDistance;
                 if (Physics.Raycast(origin, direction, out RaycastHit ground, maxDistance, stopperMask)) range = ground.distance;
                 var hits = UnityEngine.Object.FindObjectsOfType<HurtBox>()
-                    .Where(h => h.healthComponent && h.healthComponent.gameObject != owner && (hitMask & (1 << h.gameObject.layer)) != 0)
+                    .Where(h => h.enabled && h.healthComponent && h.healthComponent.gameObject != owner && (hitMask & (1 << h.gameObject.layer)) != 0)
                     .Select(h => (box: h, distance: RayDistance(origin, direction, h.worldCenter, h.radius + radius)))
                     .Where(h => h.distance >= 0f && h.distance <= range)
                     .OrderBy(h => h.distance).ToList();
@@ -233,7 +233,7 @@ namespace RoR2
         {
             fired.Add(this);
             var result = new Result();
-            foreach (var health in UnityEngine.Object.FindObjectsOfType<HurtBox>().Where(h => h.healthComponent && (h.worldCenter - position).magnitude <= radius + h.radius)
+            foreach (var health in UnityEngine.Object.FindObjectsOfType<HurtBox>().Where(h => h.enabled && h.healthComponent && (h.worldCenter - position).magnitude <= radius + h.radius)
                 .Select(h => h.healthComponent).Distinct().ToList())
             {
                 if (health.gameObject == attacker && attackerFiltering != AttackerFiltering.AlwaysHitSelf && attackerFiltering != AttackerFiltering.AlwaysHit) continue;

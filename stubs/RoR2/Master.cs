@@ -67,6 +67,7 @@ namespace RoR2
         {
             var obj = Instantiate(bodyPrefab, position, rotation);
             body = obj.GetComponent<CharacterBody>();
+            lostBodyToDeath = false;
             body.master = this;
             var team = obj.GetComponent<TeamComponent>();
             if (team) team.teamIndex = teamIndex;
@@ -103,27 +104,36 @@ namespace RoR2
 
         Vector3 deathFootPosition;
         public int extraLivesUsed;
-        public bool gameOver;
+        /// <summary>Set when its body dies, cleared when a body spawns; the run ends once every player
+        /// master has lost its body and none prevents game over (Run.FixedUpdate).</summary>
+        public bool lostBodyToDeath;
 
-        /// <summary>The game's own rule: with an extra life one is spent and the body comes back after
-        /// 2 s; a player master without one ends the run unless preventGameOver is set.</summary>
+        /// <summary>The game's own rule: a body with the shrine's extra-life buff, or a master with an
+        /// extra life (spent), comes back where it died 2 s later, game over held off meanwhile; an AI
+        /// master without either goes with its body.</summary>
         void HandleBodyDeath(CharacterBody deadBody)
         {
             if (deadBody != body) return;
             deathFootPosition = deadBody.transform.position;
-            if (inventory && inventory.GetItemCountPermanent(RoR2Content.Items.ExtraLife) > 0)
+            bool shrine = deadBody.HasBuff(DLC2Content.Buffs.ExtraLifeBuff);
+            if (shrine || inventory && inventory.GetItemCountPermanent(RoR2Content.Items.ExtraLife) > 0)
             {
-                inventory.RemoveItemPermanent(RoR2Content.Items.ExtraLife);
-                inventory.GiveItemPermanent(RoR2Content.Items.ExtraLifeConsumed);
-                Invoke("RespawnExtraLife", 2f);
+                if (!shrine)
+                {
+                    inventory.RemoveItemPermanent(RoR2Content.Items.ExtraLife);
+                    inventory.GiveItemPermanent(RoR2Content.Items.ExtraLifeConsumed);
+                }
+                preventGameOver = true;
+                Invoke(shrine ? "RespawnExtraLifeShrine" : "RespawnExtraLife", 2f);
                 return;
             }
-            if (GetComponent<PlayerCharacterMasterController>() && !preventGameOver) gameOver = true;
+            if (!GetComponent<PlayerCharacterMasterController>()) Destroy(gameObject);
         }
 
         void DoRespawnExtraLife()
         {
             extraLivesUsed++;
+            preventGameOver = false;
             Respawn(deathFootPosition, Quaternion.identity, true);
             PlayExtraLifeSFX();
         }

@@ -15,7 +15,11 @@ namespace RoR2
     public class RoR2Application : MonoBehaviour
     {
         public static RoR2Application instance;
-        void Awake() => instance = this;
+        void Awake()
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
     }
 
     public class Run : MonoBehaviour
@@ -23,15 +27,26 @@ namespace RoR2
         public static Run instance;
         public static event Action<Run, RunReport> onClientGameOverGlobal;
         public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
-        public GameObject teleportEffectPrefab;
+        public bool isGameOverServer { get; private set; }
 
         static readonly On.RoR2.Run.orig_Start startBody = self => instance = self;
         public void Start() => On.HookEndpoints.Chain<On.RoR2.Run.hook_Start, On.RoR2.Run.orig_Start>(startBody)(this);
 
-        public GameObject GetTeleportEffectPrefab(GameObject bodyObject) => teleportEffectPrefab;
+        /// <summary>The run is lost once every player master has lost its body and none prevents game over.</summary>
+        void FixedUpdate()
+        {
+            var players = CharacterMaster.readOnlyInstancesList.Where(m => m.GetComponent<PlayerCharacterMasterController>()).ToList();
+            if (!isGameOverServer && players.Count > 0 && players.All(m => m.lostBodyToDeath && !m.preventGameOver)) BeginGameOver(RoR2Content.GameEndings.StandardLoss);
+        }
+
+        public GameObject GetTeleportEffectPrefab(GameObject bodyObject) => LegacyResourcesAPI.Load<GameObject>("Prefabs/Effects/TeleportOutBoom");
 
         /// <summary>Ends the run with the given ending and tells every listener.</summary>
-        public void BeginGameOver(GameEndingDef ending) => onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = ending, ruleBook = new RuleBook { difficulty = selectedDifficulty } });
+        public void BeginGameOver(GameEndingDef ending)
+        {
+            isGameOverServer = true;
+            onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = ending, ruleBook = new RuleBook { difficulty = selectedDifficulty } });
+        }
     }
 
     public class GameEndingDef : ScriptableObject
@@ -98,7 +113,23 @@ namespace RoR2
         public Transform GetPlayerSpawnTransform() => playerSpawnTransform;
 
         static readonly On.RoR2.Stage.orig_RespawnCharacter respawnCharacter = (self, master) => master.Respawn(self.playerSpawnTransform ? self.playerSpawnTransform.position : Vector3.zero, Quaternion.identity);
-        static readonly On.RoR2.Stage.orig_RespawnAllNPCs respawnAllNPCs = self => { };
+        /// <summary>Unless the scene keeps NPCs out, every NPC master kept across the load gets a body
+        /// at a random ground node 10 to 100 units from the player spawn point (else at the point).</summary>
+        static readonly On.RoR2.Stage.orig_RespawnAllNPCs respawnAllNPCs = self =>
+        {
+            if (self.sceneDef.suppressNpcEntry) return;
+            var spawn = self.GetPlayerSpawnTransform();
+            var graph = SceneInfo.instance ? SceneInfo.instance.GetNodeGraph(MapNodeGroup.GraphType.Ground) : null;
+            foreach (var master in CharacterMaster.readOnlyInstancesList.ToList())
+            {
+                if (master.GetComponent<PlayerCharacterMasterController>() || !Util.IsDontDestroyOnLoad(master.gameObject)) continue;
+                var nodes = new List<NodeGraph.NodeIndex>();
+                graph?.FindNodesInRange(spawn.position, 10f, 100f, HullMask.Human, nodes);
+                Vector3 position = spawn.position;
+                if (nodes.Count > 0) graph.GetNodePosition(nodes[UnityEngine.Random.Range(0, nodes.Count)], out position);
+                master.Respawn(position, spawn.rotation, true);
+            }
+        };
         public void RespawnCharacter(CharacterMaster characterMaster) => On.HookEndpoints.Chain<On.RoR2.Stage.hook_RespawnCharacter, On.RoR2.Stage.orig_RespawnCharacter>(respawnCharacter)(this, characterMaster);
         public void RespawnAllNPCs() => On.HookEndpoints.Chain<On.RoR2.Stage.hook_RespawnAllNPCs, On.RoR2.Stage.orig_RespawnAllNPCs>(respawnAllNPCs)(this);
     }
