@@ -58,6 +58,7 @@ namespace StandIn
         public static CharacterMaster StartRun(string survivorName, DifficultyIndex difficulty = DifficultyIndex.Normal, SceneDef sceneDef = null, Dictionary<SkillSlot, int> loadout = null)
         {
             Engine.ResetScene(hostObjects);
+            UnityEngine.Random.InitState(1);
             Engine.errors.Clear();
             AkSoundEngine.posted.Clear();
             AkSoundEngine.rtpcValues.Clear();

@@ -36,7 +36,7 @@ namespace M4A1Mod.Tests
             foreach (var enemy in new[] { first, second })
             {
                 var hits = enemy.healthComponent.damageTaken;
-                Assert.Equal(new[] { 100f, 50f }, hits.Select(h => (float)System.Math.Round(h.damage, 3)));
+                Assert.Equal(new[] { 100f, 50f }, hits.Select(h => (float)System.Math.Round(h.damage / (h.crit ? 2f : 1f), 3)));
                 Assert.Equal(DamageType.Shock5s, hits[1].damageType.damageType);
             }
             Assert.All(BlastAttack.fired, b => Assert.Equal(8f, b.radius));

@@ -24,7 +24,7 @@ namespace M4A1Mod.Tests
             Game.controls.primary = true;
             Game.Step(1f);
             Assert.InRange(BulletAttack.fired.Count, 9, 11);
-            Assert.All(enemy.healthComponent.damageTaken, d => Assert.Equal(8f, d.damage, 3));
+            Assert.All(enemy.healthComponent.damageTaken, d => Assert.Equal(8f * (d.crit ? 2f : 1f), d.damage, 3));
             Assert.Equal(DamageSource.Primary, enemy.healthComponent.damageTaken[0].damageType.damageSource);
 
             Game.Step(2.5f);
@@ -69,7 +69,7 @@ namespace M4A1Mod.Tests
             Assert.Equal(new uint[] { 1, 8 }, BulletAttack.fired.Select(b => b.bulletCount));
             Assert.Equal(new[] { 0f, 3f }, BulletAttack.fired.Select(b => b.maxSpread));
             Assert.Equal(9, near.healthComponent.damageTaken.Count);
-            Assert.All(near.healthComponent.damageTaken, d => Assert.Equal(6f, d.damage, 3));
+            Assert.All(near.healthComponent.damageTaken, d => Assert.Equal(6f * (d.crit ? 2f : 1f), d.damage, 3));
             Assert.Equal(5, shotgun.stock);
 
             Game.Step(0.85f);
@@ -83,7 +83,7 @@ namespace M4A1Mod.Tests
             Game.Step(1f / 60f);
             Game.controls.primary = false;
             Assert.NotEmpty(far.healthComponent.damageTaken);
-            Assert.All(far.healthComponent.damageTaken, d => Assert.True(d.damage < 6f));
+            Assert.All(far.healthComponent.damageTaken, d => Assert.True(d.damage < 6f * (d.crit ? 2f : 1f)));
         }
     }
 }

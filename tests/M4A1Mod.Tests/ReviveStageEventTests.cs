@@ -121,11 +121,7 @@ namespace M4A1Mod.Tests
         [Fact]
         public void OnTheNextStagesCopiesComeAlongNearHerWithHerSkillsAndTheirElites()
         {
-            GameFixture.Load();
-            Game.StartRun("M4A1", loadout: new Dictionary<SkillSlot, int> { [SkillSlot.Primary] = 1 });
-            Game.Step(4.2f);
-            Assert.True(Game.RequestVehicleExit());
-            Game.Step(0.2f);
+            GameFixture.StartRunOutOfPod(SkillSlot.Primary, 1);
             Game.localPlayer.inventory.GiveItemPermanent(AncientScepterItem.instance.ItemDef);
             var copies = SpawnCopies(2);
             BuffIndex[] Elites(CharacterBody b) => BuffCatalog.eliteBuffIndices.Where(b.HasBuff).OrderBy(i => i).ToArray();
