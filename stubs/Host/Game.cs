@@ -23,14 +23,14 @@ namespace StandIn
         public static CharacterMaster localPlayer { get; private set; }
         public static readonly Dictionary<SkillSlot, SkillIcon> hud = new Dictionary<SkillSlot, SkillIcon>();
 
-        /// <summary>BepInEx's part: starts every [BepInPlugin] class of the given types' assemblies, or
-        /// just the given stand-in plug-ins (RiskOfOptions, CustomEmotesAPI, AncientScepter).</summary>
+        /// <summary>BepInEx's part: starts every [BepInPlugin] class of the plug-in's assembly.</summary>
         public static void LoadPlugins(Assembly assembly)
         {
             pluginAssemblies.Add(assembly);
             Chainloader.LoadPlugins(assembly);
         }
 
+        /// <summary>Starts one optional plug-in's stand-in (RiskOfOptions, CustomEmotesAPI, AncientScepter).</summary>
         public static void LoadOptionalPlugin(System.Type standInPlugin) => Chainloader.LoadPlugin(standInPlugin);
 
         /// <summary>The game's part after the plug-ins woke: content into the catalogs, achievements, main menu.</summary>
