@@ -13,20 +13,8 @@ namespace M4A1Mod.Tests
 {
     public class DummyLinkTests
     {
-        /// <summary>Her live copies, as the game's minion group of her master lists them.</summary>
-        static List<CharacterMaster> Copies() =>
-            (MinionOwnership.MinionGroup.FindGroup(Game.localPlayer.netId)?.members ?? new List<MinionOwnership>())
-                .Select(m => m.GetComponent<CharacterMaster>()).Where(m => m && m.GetBody()).ToList();
-
-        /// <summary>Presses the special with one stock in hand and lets the spawn happen.</summary>
-        static void PressSpecial()
-        {
-            Game.localBody.skillLocator.special.stock = 1;
-            Game.controls.special = true;
-            Game.Step(0.05f);
-            Game.controls.special = false;
-            Game.Step(0.05f);
-        }
+        static List<CharacterMaster> Copies() => GameFixture.Copies();
+        static void PressSpecial() => GameFixture.PressSpecial();
 
         static int Count(Inventory inventory, string item) => inventory.GetItemCountPermanent(ItemCatalog.FindItemIndex(item));
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using RoR2;
 using StandIn;
 using Xunit;
@@ -54,6 +55,21 @@ namespace M4A1Mod.Tests
         {
             Load();
             return M4A1Plugin.instance.Config.Bind(section, key, default(T), "");
+        }
+
+        /// <summary>Her copies with a body, as the game's minion group of her master lists them.</summary>
+        public static System.Collections.Generic.List<CharacterMaster> Copies() =>
+            (MinionOwnership.MinionGroup.FindGroup(Game.localPlayer.netId)?.members ?? new System.Collections.Generic.List<MinionOwnership>())
+                .Select(m => m.GetComponent<CharacterMaster>()).Where(m => m && m.GetBody()).ToList();
+
+        /// <summary>Presses the special with one stock in hand and lets the spawn happen.</summary>
+        public static void PressSpecial()
+        {
+            Game.localBody.skillLocator.special.stock = 1;
+            Game.controls.special = true;
+            Game.Step(0.05f);
+            Game.controls.special = false;
+            Game.Step(0.05f);
         }
 
         public static bool Playing(string eventName) => AkSoundEngine.posted.Exists(p => p.eventName == eventName && !p.stopped);

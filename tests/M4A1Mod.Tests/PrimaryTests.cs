@@ -44,10 +44,7 @@ namespace M4A1Mod.Tests
         public void CopiesDealTheDummyPercentageTaggedSpecial()
         {
             var m4a1 = GameFixture.StartRunOutOfPod();
-            m4a1.skillLocator.special.stock = 1;
-            Game.controls.special = true;
-            Game.Step(0.1f);
-            Game.controls.special = false;
+            GameFixture.PressSpecial();
             var enemy = Game.SpawnEnemy(m4a1.transform.position + Vector3.forward * 12f, 100000f);
             Game.Step(4f);
             var fromCopy = enemy.healthComponent.damageTaken.Where(d => d.attacker != m4a1.gameObject && d.damageType.damageType == DamageType.Generic).ToList();

@@ -14,21 +14,15 @@ namespace M4A1Mod.Tests
 {
     public class ReviveStageEventTests
     {
-        /// <summary>Her copies with a body, as the game's minion group of her master lists them.</summary>
-        static List<CharacterMaster> Copies() =>
-            (MinionOwnership.MinionGroup.FindGroup(Game.localPlayer.netId)?.members ?? new List<MinionOwnership>())
-                .Select(m => m.GetComponent<CharacterMaster>()).Where(m => m && m.GetBody()).ToList();
+        static List<CharacterMaster> Copies() => GameFixture.Copies();
 
-        /// <summary>Presses the special with a stock in hand, once per copy, waiting out the spawn cooldown.</summary>
+        /// <summary>Presses the special once per copy, waiting out the spawn cooldown.</summary>
         static List<CharacterMaster> SpawnCopies(int count)
         {
             for (int i = 0; i < count; i++)
             {
-                Game.localBody.skillLocator.special.stock = 1;
-                Game.controls.special = true;
-                Game.Step(0.05f);
-                Game.controls.special = false;
-                Game.Step(2.1f);
+                GameFixture.PressSpecial();
+                Game.Step(2.05f);
             }
             return Copies();
         }
