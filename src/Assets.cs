@@ -533,7 +533,7 @@ namespace M4A1Mod.Survivors.M4A1
 
             var projectileController = explosiveGrenadeProjectilePrefab.GetComponent<ProjectileController>();
 
-            if (assetBundle.LoadAsset<GameObject>("GrenadeHighExplosive") != null)
+            if (assetBundle.LoadAsset<GameObject>("GrenadeExplosive") != null)
                 projectileController.ghostPrefab = Modules.MyAssets.CreateProjectileGhostPrefab(assetBundle, "GrenadeExplosive");
             projectileController.startSound = "";
 
@@ -614,7 +614,7 @@ namespace M4A1Mod.Survivors.M4A1
 
             var smokeGrenadeExplosion = smokeGrenadeProjectilePrefab.AddComponent<ProjectileImpactExplosion>();
             smokeGrenadeExplosion.blastRadius = Constants.Grenades.Smoke.radius;
-            smokeGrenadeExplosion.blastDamageCoefficient = Constants.Grenades.Smoke.damageCoefficient;
+            smokeGrenadeExplosion.blastDamageCoefficient = 1f;
             smokeGrenadeExplosion.falloffModel = RoR2.BlastAttack.FalloffModel.None;
             smokeGrenadeExplosion.destroyOnEnemy = true;
             smokeGrenadeExplosion.destroyOnWorld = true;

@@ -1,7 +1,9 @@
 // The host's part of loading and playing the plug-in, through the stand-in (stubs/): what BepInEx
 // and the game do, then what the game saw. Options: "--with-optional" loads the RiskOfOptions,
-// CustomEmotesAPI and AncientScepter stand-ins first; "--config DIR" reads and writes the .cfg there.
+// CustomEmotesAPI and AncientScepter stand-ins first; "--config DIR" reads and writes the .cfg there;
+// "--secondary N" picks the secondary variant she throws.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RoR2;
@@ -34,7 +36,8 @@ class Program
         Console.WriteLine($"Character select shows {display.name}; sounds: {Sounds()}");
         display.SetActive(false);
 
-        var player = Game.StartRun("M4A1");
+        int secondary = Array.IndexOf(args, "--secondary");
+        var player = Game.StartRun("M4A1", loadout: secondary >= 0 ? new Dictionary<SkillSlot, int> { [SkillSlot.Secondary] = int.Parse(args[secondary + 1]) } : null);
         Game.Step(1f);
         var m4a1 = Game.localBody;
         Console.WriteLine($"Run started: {player.name} as {m4a1.name} in {m4a1.currentVehicle?.name}; buffs: {Buffs(m4a1)}; special stock {m4a1.skillLocator.special.stock}");
@@ -52,7 +55,12 @@ class Program
         Game.controls.primary = false;
         var hits = enemy.healthComponent.damageTaken;
         Console.WriteLine($"Held primary 1 s: {BulletAttack.fired.Count} bullets, enemy took {hits.Count} hits of {hits.FirstOrDefault()?.damage:0.##}; rifle {m4a1.skillLocator.primary.stock}/{m4a1.skillLocator.primary.maxStock} rounds");
-        Game.Step(10f);
+        int taken = hits.Count;
+        Game.controls.secondary = true;
+        Game.Step(0.5f);
+        Game.controls.secondary = false;
+        Game.Step(12f);
+        Console.WriteLine($"Threw {m4a1.skillLocator.secondary.skillDef.skillName}: enemy took {string.Join(", ", hits.Skip(taken).Select(h => h.damage.ToString("0.##")))}");
         Console.WriteLine($"Sounds: {Sounds()}");
     }
 

@@ -32,7 +32,7 @@ namespace M4A1Mod.Survivors.M4A1.Components {
             BuffIndex[] rawEliteBuffIndices = BuffCatalog.eliteBuffIndices;
 
             for(int i = rawEliteBuffIndices.Count() - 1; i >= 0; i--) {
-                int randomizedIndex = UnityEngine.Random.RandomRangeInt(0, i);
+                int randomizedIndex = UnityEngine.Random.RandomRangeInt(0, i + 1);
 
                 BuffIndex containedValue = rawEliteBuffIndices[i];
                 rawEliteBuffIndices[i] = rawEliteBuffIndices[randomizedIndex];

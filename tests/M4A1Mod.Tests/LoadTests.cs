@@ -56,6 +56,16 @@ namespace M4A1Mod.Tests
         }
 
         [Fact]
+        public void GrenadeDamageSettingsApplyOnceToTheHitAndNotToTheFire()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "m4a1-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "com.Torvifen.M4A1.cfg"), "[Skills - Grenades (Incendiary)]\nContact Damage (%) = 200\n[Skills - Grenades (Smoke)]\nDamage (%) = 200\n");
+            Assert.Contains("Threw M4A1IncendiaryGrenade: enemy took 20, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30" + Environment.NewLine, GameFixture.RunExample("--config", folder, "--secondary", "2"));
+            Assert.Contains("Threw M4A1SmokeGrenade: enemy took 20" + Environment.NewLine, GameFixture.RunExample("--config", folder, "--secondary", "3"));
+        }
+
+        [Fact]
         public void ReadingAnEntryAsTheWrongTypeLogsAndThrows()
         {
             GameFixture.Load();

@@ -222,8 +222,9 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
         public override void OnEnter()
         {
             projectilePrefab = Assets.incendiaryGrenadeProjectilePrefab;
-            // Only the contact hit uses this coefficient.
-            DamageCoefficient = Constants.Grenades.Incendiary.contactDamageCoefficient;
+            // Only the contact hit uses the contact coefficient (the prefab's blast applies it), so
+            // the fire zone ticks on her own damage.
+            DamageCoefficient = 1f;
             base.OnEnter();
         }
     }
