@@ -224,10 +224,12 @@ namespace BepInEx.Configuration
         public void Save()
         {
             var text = new StringBuilder();
-            foreach (var group in entries.GroupBy(e => e.Definition.Section))
+            var unbound = fileValues.Where(f => !entries.Exists(e => (e.Definition.Section, e.Definition.Key) == f.Key)).ToList();
+            foreach (string section in entries.Select(e => e.Definition.Section).Concat(unbound.Select(f => f.Key.Item1)).Distinct())
             {
-                text.Append('[').Append(group.Key).Append("]\n\n");
-                foreach (var e in group)
+                text.Append('[').Append(section).Append("]\n\n");
+                foreach (var f in unbound.Where(f => f.Key.Item1 == section)) text.Append(f.Key.Item2).Append(" = ").Append(f.Value).Append("\n\n");
+                foreach (var e in entries.Where(e => e.Definition.Section == section))
                 {
                     foreach (string line in (e.Description?.Description ?? "").Split('\n')) text.Append("## ").Append(line).Append('\n');
                     text.Append("# Setting type: ").Append(e.SettingType.Name).Append('\n');

@@ -99,6 +99,18 @@ namespace EntityStates
     }
     public class Idle : EntityState { }
 
+    /// <summary>A dead body's state: it stops moving and nothing interrupts it.</summary>
+    public class GenericCharacterDeath : BaseState
+    {
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            if (characterMotor) characterMotor.moveDirection = Vector3.zero;
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
+    }
+
     public class SpawnTeleporterState : BaseState
     {
         public static float initialDelay = 0.5f;

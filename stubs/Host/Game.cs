@@ -103,7 +103,7 @@ namespace StandIn
                 var pod = Object.Instantiate(body.preferredPodPrefab, Vector3.zero, Quaternion.identity);
                 pod.GetComponent<VehicleSeat>().AssignPassenger(body.gameObject);
             }
-            BuildHud(body);
+            BuildHud();
             Engine.Step(Time.fixedDeltaTime);
         }
 
@@ -115,10 +115,12 @@ namespace StandIn
             NewStage(sceneDef ?? ScriptableObject.CreateInstance<SceneDef>(), false);
         }
 
-        static void BuildHud(CharacterBody body)
+        /// <summary>The skill icons, bound each frame to the local player's current body as the game's HUD is.</summary>
+        static void BuildHud()
         {
             foreach (var icon in hud.Values) if (icon) Object.Destroy(icon.gameObject);
             hud.Clear();
+            new GameObject("HUD", typeof(Hud));
             foreach (SkillSlot slot in new[] { SkillSlot.Primary, SkillSlot.Secondary, SkillSlot.Utility, SkillSlot.Special })
             {
                 var iconObject = new GameObject("SkillIcon " + slot);
@@ -127,8 +129,15 @@ namespace StandIn
                 icon.stockText = new GameObject("Stock").AddComponent<TMPro.TextMeshProUGUI>();
                 icon.cooldownText = new GameObject("Cooldown").AddComponent<TMPro.TextMeshProUGUI>();
                 foreach (var part in new Component[] { icon.iconImage, icon.stockText, icon.cooldownText }) part.transform.SetParent(iconObject.transform);
-                icon.targetSkill = body.skillLocator.GetSkill(slot);
                 hud[slot] = icon;
+            }
+        }
+
+        class Hud : MonoBehaviour
+        {
+            void Update()
+            {
+                foreach (var icon in hud) icon.Value.targetSkill = localBody ? localBody.skillLocator.GetSkill(icon.Key) : null;
             }
         }
 

@@ -369,15 +369,18 @@ namespace RoR2
     public class CharacterDeathBehavior : MonoBehaviour
     {
         public EntityStateMachine deathStateMachine;
-        public SerializableEntityStateType deathState;
+        public SerializableEntityStateType deathState = new SerializableEntityStateType(typeof(GenericCharacterDeath));
         public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
         public bool dead;
 
-        /// <summary>Tells the master its body died; the corpse, its hurt boxes off, stays 4 s.</summary>
+        /// <summary>Puts the death machine in the death state and the others in idle, tells the master
+        /// its body died; the corpse, its hurt boxes off, stays 4 s.</summary>
         public void OnDeath()
         {
             if (dead) return;
             dead = true;
+            if (deathStateMachine) deathStateMachine.SetNextState(EntityStateCatalog.InstantiateState(deathState.stateType));
+            foreach (var machine in idleStateMachine) if (machine) machine.SetNextState(new Idle());
             foreach (var hurtBox in GetComponentsInChildren<HurtBox>(true)) hurtBox.enabled = false;
             var body = GetComponent<CharacterBody>();
             if (body && body.master)

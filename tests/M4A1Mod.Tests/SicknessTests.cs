@@ -21,8 +21,10 @@ namespace M4A1Mod.Tests
             Assert.Equal(110f, special.iconImage.color.r);
             Assert.Equal("1.9", special.cooldownText.text);
 
-            m4a1.AddTimedBuff(Buffs.respawnSicknessDebuff, 20f);
-            Game.Step(2.6f);
+            Game.Step(2f);
+            m4a1.healthComponent.TakeDamage(new DamageInfo { damage = 1e6f });
+            Game.Step(4.6f);
+            Assert.True(Game.localBody != m4a1 && Game.localBody.HasBuff(Buffs.respawnSicknessDebuff));
             var sickSprite = Assets.assetBundle.LoadAsset<Sprite>("respawnSickness");
             foreach (var icon in new[] { Game.hud[SkillSlot.Utility], special })
             {
