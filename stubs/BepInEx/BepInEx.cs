@@ -93,7 +93,7 @@ namespace BepInEx.Bootstrap
 
 namespace BepInEx.Logging
 {
-    public enum LogLevel { Fatal = 1, Error = 2, Warning = 4, Message = 8, Info = 16, Debug = 32 }
+    public enum LogLevel { Error = 2, Warning = 4, Info = 16, Debug = 32 }
 
     public class ManualLogSource
     {
@@ -107,8 +107,6 @@ namespace BepInEx.Logging
         }
         public void LogDebug(object data) => Log(LogLevel.Debug, data);
         public void LogInfo(object data) => Log(LogLevel.Info, data);
-        public void LogMessage(object data) => Log(LogLevel.Message, data);
-        public void LogWarning(object data) => Log(LogLevel.Warning, data);
         public void LogError(object data) => Log(LogLevel.Error, data);
     }
 
@@ -126,7 +124,6 @@ namespace BepInEx.Configuration
     {
         public KeyCode MainKey { get; }
         public IEnumerable<KeyCode> Modifiers { get; }
-        public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers) { MainKey = mainKey; Modifiers = modifiers; }
     }
 
     public class ConfigDefinition
@@ -176,7 +173,6 @@ namespace BepInEx.Configuration
         readonly string path;
         readonly Dictionary<(string, string), string> fileValues = new Dictionary<(string, string), string>();
         readonly List<ConfigEntryBase> entries = new List<ConfigEntryBase>();
-        public string ConfigFilePath => path;
 
         public ConfigFile(string configPath, bool saveOnInit)
         {

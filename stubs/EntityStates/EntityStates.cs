@@ -9,7 +9,7 @@ using UnityEngine.Playables;
 
 namespace EntityStates
 {
-    public enum InterruptPriority { Any, Skill, PrioritySkill, Pain, Stun, Frozen, Vehicle, Death }
+    public enum InterruptPriority { Any, Skill, PrioritySkill, Death }
 
     [Serializable]
     public struct SerializableEntityStateType
@@ -32,7 +32,6 @@ namespace EntityStates
         public InputBankTest inputBank => outer.GetComponent<InputBankTest>();
         public CharacterMotor characterMotor => outer.GetComponent<CharacterMotor>();
         public ModelLocator modelLocator => outer.GetComponent<ModelLocator>();
-        public HealthComponent healthComponent => outer.GetComponent<HealthComponent>();
         /// <summary>The local player's objects and the server's AI have authority here.</summary>
         public bool isAuthority => true;
 
@@ -46,7 +45,6 @@ namespace EntityStates
         protected Animator GetModelAnimator() => modelLocator && modelLocator.modelTransform ? modelLocator.modelTransform.GetComponent<Animator>() : null;
         protected void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration) =>
             PlayAnimationOnAnimator(GetModelAnimator(), layerName, animationStateName, playbackRateParam, duration);
-        protected void PlayAnimation(string layerName, string animationStateName) => PlayAnimationOnAnimator(GetModelAnimator(), layerName, animationStateName, null, 0f);
         protected static void PlayAnimationOnAnimator(Animator animator, string layerName, string animationStateName, string playbackRateParam, float duration, float transition = 0f)
         {
             if (!animator) return;
@@ -60,9 +58,8 @@ namespace EntityStates
         public float attackSpeedStat => characterBody ? characterBody.attackSpeed : 1f;
         public float damageStat => characterBody ? characterBody.damage : 0f;
         public float critStat => characterBody ? characterBody.crit : 0f;
-        public float moveSpeedStat => characterBody ? characterBody.moveSpeed : 0f;
         protected bool RollCrit() => characterBody && Util.CheckRoll(critStat, characterBody.master);
-        /// <summary>Camera kick; kept on the body for anyone who wants to read it.</summary>
+        /// <summary>Camera kick; there is no camera here, so it does nothing.</summary>
         protected void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax) { }
     }
 
@@ -130,9 +127,6 @@ namespace EntityStates
         public struct TrajectoryInfo
         {
             public Vector3 hitPoint;
-            public Ray finalRay;
-            public float travelTime;
-            public float speedOverride;
         }
 
         public GameObject arcVisualizerPrefab;

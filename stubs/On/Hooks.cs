@@ -66,7 +66,6 @@ namespace On.RoR2
     public static class ItemDef
     {
         public delegate void orig_AttemptGrant(ref global::RoR2.PickupDef.GrantContext context);
-        public delegate void hook_AttemptGrant(orig_AttemptGrant orig, ref global::RoR2.PickupDef.GrantContext context);
     }
 
     public static class SurvivorCatalog

@@ -64,11 +64,7 @@ namespace R2API
         {
             public float armorAdd;
             public float moveSpeedMultAdd;
-            public float moveSpeedReductionMultAdd;
             public float sprintSpeedAdd;
-            public float attackSpeedMultAdd;
-            public float damageMultAdd;
-            public float baseHealthAdd;
         }
 
         public delegate void StatHookEventHandler(CharacterBody sender, StatHookEventArgs args);
@@ -100,7 +96,7 @@ namespace R2API
 
 namespace R2API.Networking
 {
-    public enum NetworkDestination : byte { Clients = 1, Server = 2 }
+    public enum NetworkDestination : byte { Clients = 1 }
 
     public static class NetworkingAPI
     {

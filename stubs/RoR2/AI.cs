@@ -11,10 +11,10 @@ namespace RoR2.CharacterAI
 {
     public class AISkillDriver : MonoBehaviour
     {
-        public enum TargetType { CurrentEnemy, NearestFriendlyInSkillRange, CurrentLeader, Custom }
+        public enum TargetType { CurrentEnemy, CurrentLeader }
         public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget, FleeMoveTarget }
         public enum AimType { None, AtMoveTarget, AtCurrentEnemy, AtCurrentLeader, MoveDirection }
-        public enum ButtonPressType { Hold, Abstain, TapContinuous }
+        public enum ButtonPressType { Hold, TapContinuous }
 
         public string customName;
         public SkillSlot skillSlot;

@@ -13,13 +13,13 @@ using UnityEngine.Networking;
 namespace RoR2
 {
     public enum BodyIndex { None = -1 }
-    public enum HullClassification { Human, Golem, BeetleQueen, Count }
-    public enum TeamIndex : sbyte { None = -1, Neutral = 0, Player = 1, Monster = 2, Lunar = 3, Void = 4, Count = 5 }
+    public enum HullClassification { Human }
+    public enum TeamIndex : sbyte { None = -1, Neutral = 0, Player = 1, Monster = 2 }
 
     public class CharacterBody : NetworkBehaviour
     {
         [Flags]
-        public enum BodyFlags { None = 0, IgnoreFallDamage = 1, Mechanical = 2, Masterless = 4, ImmuneToGoo = 8, ImmuneToExecutes = 16, SprintAnyDirection = 32, Void = 64 }
+        public enum BodyFlags { None = 0, ImmuneToExecutes = 16, SprintAnyDirection = 32 }
 
         public struct TimedBuff
         {
@@ -40,7 +40,6 @@ namespace RoR2
         public bool autoCalculateLevelStats;
         public float baseMaxHealth = 100f, levelMaxHealth = 30f;
         public float baseRegen = 1f, levelRegen = 0.2f;
-        public float baseMaxShield, levelMaxShield;
         public float baseMoveSpeed = 7f, levelMoveSpeed;
         public float baseAcceleration = 80f;
         public float baseJumpPower = 15f, levelJumpPower;
@@ -79,10 +78,7 @@ namespace RoR2
         public SkillLocator skillLocator => GetComponent<SkillLocator>();
         public CharacterMotor characterMotor => GetComponent<CharacterMotor>();
         public InputBankTest inputBank => GetComponent<InputBankTest>();
-        public TeamComponent teamComponent => GetComponent<TeamComponent>();
         public Vector3 corePosition => transform.position + Vector3.up;
-        public Vector3 footPosition => transform.position;
-        public bool isPlayerControlled => master && master.GetComponent<PlayerCharacterMasterController>();
 
         public static event Action<CharacterBody> onBodyStartGlobal;
 
@@ -107,14 +103,14 @@ namespace RoR2
         {
             float levels = level - 1f;
             var args = RecalculateStatsAPI.Collect(this);
-            maxHealth = baseMaxHealth + levelMaxHealth * levels + args.baseHealthAdd;
+            maxHealth = baseMaxHealth + levelMaxHealth * levels;
             regen = baseRegen + levelRegen * levels;
-            moveSpeed = (baseMoveSpeed + levelMoveSpeed * levels) * (1f + args.moveSpeedMultAdd) / (1f + args.moveSpeedReductionMultAdd);
+            moveSpeed = (baseMoveSpeed + levelMoveSpeed * levels) * (1f + args.moveSpeedMultAdd);
             acceleration = baseAcceleration;
             jumpPower = baseJumpPower + levelJumpPower * levels;
             maxJumpCount = baseJumpCount;
-            damage = (baseDamage + levelDamage * levels) * (1f + args.damageMultAdd);
-            attackSpeed = (baseAttackSpeed + levelAttackSpeed * levels) * (1f + args.attackSpeedMultAdd);
+            damage = baseDamage + levelDamage * levels;
+            attackSpeed = baseAttackSpeed + levelAttackSpeed * levels;
             crit = baseCrit + levelCrit * levels;
             armor = baseArmor + levelArmor * levels + args.armorAdd;
             sprintSpeedAdd = args.sprintSpeedAdd;
@@ -213,13 +209,11 @@ namespace RoR2
             public Material defaultMaterial;
             public UnityEngine.Rendering.ShadowCastingMode defaultShadowCastingMode;
             public bool ignoreOverlays;
-            public bool hideOnDeath;
         }
 
         public CharacterBody body;
         public RendererInfo[] baseRendererInfos = new RendererInfo[0];
         public ItemDisplayRuleSet itemDisplayRuleSet;
-        public bool autoPopulateLightInfos;
 
         static readonly On.RoR2.CharacterModel.orig_Start startBody = self => { };
         public void Start() => On.HookEndpoints.Chain<On.RoR2.CharacterModel.hook_Start, On.RoR2.CharacterModel.orig_Start>(startBody)(this);
@@ -237,37 +231,26 @@ namespace RoR2
         public GameObject rootObject;
         public UnlockableDef unlockableDef;
         public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
-        public SkinDef[] baseSkins = new SkinDef[0];
     }
 
     public class ItemDisplayRuleSet : ScriptableObject
     {
         [Serializable]
-        public struct KeyAssetRuleGroup
-        {
-            public UnityEngine.Object keyAsset;
-        }
+        public struct KeyAssetRuleGroup { }
         public KeyAssetRuleGroup[] keyAssetRuleGroups = new KeyAssetRuleGroup[0];
-        public void GenerateRuntimeValues() { }
     }
 
     public class CharacterDirection : MonoBehaviour
     {
-        public Transform targetTransform;
         public Animator modelAnimator;
-        public Vector3 moveVector;
-        public float turnSpeed = 720f;
     }
 
-    public class CameraTargetParams : MonoBehaviour { }
     public class SetStateOnHurt : MonoBehaviour
     {
         public EntityStateMachine targetStateMachine;
         public EntityStateMachine[] idleStateMachine = new EntityStateMachine[0];
     }
-    public class SfxLocator : MonoBehaviour { }
     public class Interactor : MonoBehaviour { }
-    public class InteractionDriver : MonoBehaviour { }
     public class EntityLocator : MonoBehaviour { public GameObject entity; }
     public class SetDontDestroyOnLoad : MonoBehaviour
     {
@@ -291,7 +274,7 @@ namespace RoR2
 
     public class HurtBox : Collider
     {
-        public enum DamageModifier { Normal, SniperTarget, Weak, Barrier }
+        public enum DamageModifier { Normal }
         public DamageModifier damageModifier;
         public short indexInGroup;
         public HealthComponent healthComponent;
@@ -315,7 +298,7 @@ namespace RoR2
             public bool justPressed => down && !wasDown;
             public void PushState(bool newState) { wasDown = down; down = newState; }
         }
-        public ButtonState skill1, skill2, skill3, skill4, jump, sprint, interact, activateEquipment;
+        public ButtonState skill1, skill2, skill3, skill4, jump, sprint, activateEquipment;
         public Vector3 aimDirection = Vector3.forward;
         public Vector3 moveVector;
         public Vector3 aimOrigin => transform.position + Vector3.up;
@@ -395,7 +378,7 @@ namespace RoR2
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 /// <summary>Finds children of this object by name, at any depth.</summary>

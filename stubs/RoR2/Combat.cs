@@ -15,7 +15,7 @@ namespace RoR2
     [Flags]
     public enum DamageTypeExtended : ulong { Generic = 0 }
     [Flags]
-    public enum DamageSource : byte { NoneSpecified = 0, Primary = 1, Secondary = 2, Utility = 4, Special = 8, Equipment = 16 }
+    public enum DamageSource : byte { NoneSpecified = 0, Primary = 1, Secondary = 2, Utility = 4, Special = 8 }
     public enum DamageColorIndex : byte { Default }
     public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf, AlwaysHitSelf }
     public struct ProcChainMask { }
@@ -101,7 +101,6 @@ namespace RoR2
         {
             public Vector3 direction;
             public Vector3 point;
-            public Vector3 surfaceNormal;
             public float distance;
             public Collider collider;
             public HurtBox hitHurtBox;
@@ -208,7 +207,7 @@ namespace RoR2
 
     public class BlastAttack
     {
-        public enum FalloffModel { None, Linear, SweetSpot }
+        public enum FalloffModel { None }
 
         public GameObject attacker;
         public GameObject inflictor;
@@ -255,7 +254,6 @@ namespace RoR2
         public Vector3 start;
         public Quaternion rotation = Quaternion.identity;
         public float scale = 1f;
-        public Color color = Color.white;
         public HurtBox hurtBoxReference;
         public void SetHurtBoxReference(HurtBox hurtBox) => hurtBoxReference = hurtBox;
     }
@@ -272,8 +270,8 @@ namespace RoR2
 
     public class VFXAttributes : MonoBehaviour
     {
-        public enum VFXPriority { Low, Medium, Always }
-        public enum VFXIntensity { Low, Medium, High }
+        public enum VFXPriority { Low, Always }
+        public enum VFXIntensity { Low }
         public VFXPriority vfxPriority;
         public VFXIntensity vfxIntensity;
         public bool DoNotCullPool;

@@ -15,8 +15,6 @@ namespace RoR2.ContentManagement
     {
         readonly List<T> items = new List<T>();
         public void Add(T[] newItems) => items.AddRange(newItems);
-        public int Length => items.Count;
-        public T this[int i] => items[i];
         public T[] ToArray() => items.ToArray();
     }
 
@@ -26,7 +24,6 @@ namespace RoR2.ContentManagement
         public NamedAssetCollection<GameObject> bodyPrefabs = new NamedAssetCollection<GameObject>();
         public NamedAssetCollection<GameObject> masterPrefabs = new NamedAssetCollection<GameObject>();
         public NamedAssetCollection<GameObject> projectilePrefabs = new NamedAssetCollection<GameObject>();
-        public NamedAssetCollection<GameObject> networkedObjectPrefabs = new NamedAssetCollection<GameObject>();
         public NamedAssetCollection<SurvivorDef> survivorDefs = new NamedAssetCollection<SurvivorDef>();
         public NamedAssetCollection<UnlockableDef> unlockableDefs = new NamedAssetCollection<UnlockableDef>();
         public NamedAssetCollection<SkillDef> skillDefs = new NamedAssetCollection<SkillDef>();
@@ -116,7 +113,7 @@ namespace RoR2
     public enum UnlockableIndex { None = -1 }
     public enum NetworkSoundEventIndex { Invalid = -1 }
     public enum SurvivorIndex { None = -1 }
-    public enum ItemTier { Tier1, Tier2, Tier3, Lunar, Boss, NoTier }
+    public enum ItemTier { Tier1, Tier3 }
 
     public class BuffDef : ScriptableObject
     {
@@ -124,8 +121,6 @@ namespace RoR2
         public Color buffColor = Color.white;
         public bool canStack;
         public bool isDebuff;
-        public bool isHidden;
-        public bool isCooldown;
         public EliteDef eliteDef;
         public BuffIndex buffIndex { get; set; } = BuffIndex.None;
     }
@@ -163,7 +158,6 @@ namespace RoR2
         public string outroFlavorToken;
         public string mainEndingEscapeFailureFlavorToken;
         public float desiredSortPosition;
-        public bool hidden;
         public SurvivorIndex survivorIndex { get; set; } = SurvivorIndex.None;
     }
 
@@ -174,7 +168,6 @@ namespace RoR2
         public int index = -1;
         public EffectDef() { }
         public EffectDef(GameObject prefab) { this.prefab = prefab; }
-        public string prefabName => prefab ? prefab.name : null;
     }
 
     public class NetworkSoundEventDef : ScriptableObject
@@ -223,8 +216,8 @@ namespace RoR2
         static readonly Dictionary<string, ItemDef> gameItems = new Dictionary<string, ItemDef>();
         static readonly Dictionary<string, BuffDef> gameBuffs = new Dictionary<string, BuffDef>();
         static readonly string[] itemNames = { "ExtraLife", "ExtraLifeConsumed", "ExtraLifeVoid", "GummyCloneIdentifier", "IncreasePrimaryDamage",
-            "TreasureCache", "TreasureCacheVoid", "FreeChest", "FocusConvergence", "ArtifactKey", "WardOnLevel", "Syringe", "Hoof", "Bear", "Crowbar" };
-        static readonly string[] buffNames = { "Immune", "HiddenInvincibility", "ExtraLifeBuff", "Slow50", "OnFire" };
+            "TreasureCache", "TreasureCacheVoid", "FreeChest", "FocusConvergence", "ArtifactKey", "WardOnLevel", "Syringe", "Hoof", "Crowbar" };
+        static readonly string[] buffNames = { "Immune", "HiddenInvincibility", "ExtraLifeBuff" };
         static readonly string[] eliteBuffNames = { "bdEliteFire", "bdEliteIce", "bdEliteLightning", "bdElitePoison", "bdEliteHaunted", "bdEliteSecretSpeed" };
 
         static Catalogs()
@@ -262,10 +255,8 @@ namespace RoR2
     {
         static ItemDef[] defs = new ItemDef[0];
         public static int itemCount => defs.Length;
-        public static IEnumerable<ItemDef> allItemDefs => defs;
         internal static void Set(ItemDef[] all) { defs = all; for (int i = 0; i < all.Length; i++) all[i].itemIndex = (ItemIndex)i; }
         public static ItemIndex FindItemIndex(string name) => defs.FirstOrDefault(d => d.name == name)?.itemIndex ?? ItemIndex.None;
-        public static ItemDef GetItemDef(ItemIndex i) => i >= 0 && (int)i < defs.Length ? defs[(int)i] : null;
         public static int[] RequestItemStackArray() => new int[itemCount];
     }
 
@@ -303,7 +294,6 @@ namespace RoR2
             for (int i = 0; i < skills.Length; i++) skills[i].skillIndex = i;
             for (int i = 0; i < families.Length; i++) families[i].catalogIndex = i;
         }
-        public static SkillDef GetSkillDef(int index) => index >= 0 && index < skills.Length ? skills[index] : null;
     }
 
     public static class BodyCatalog
@@ -315,8 +305,6 @@ namespace RoR2
             for (int i = 0; i < all.Length; i++) all[i].GetComponent<CharacterBody>().bodyIndex = (BodyIndex)i;
         }
         public static BodyIndex FindBodyIndex(string bodyName) => (BodyIndex)Array.FindIndex(prefabs, p => p.name == bodyName);
-        public static GameObject GetBodyPrefab(BodyIndex i) => i >= 0 && (int)i < prefabs.Length ? prefabs[(int)i] : null;
-        public static GameObject FindBodyPrefab(string bodyName) => prefabs.FirstOrDefault(p => p.name == bodyName);
     }
 
     public static class MasterCatalog
@@ -339,7 +327,6 @@ namespace RoR2
     public static class EffectCatalog
     {
         static EffectDef[] defs = new EffectDef[0];
-        public static int effectCount => defs.Length;
         internal static void Set(EffectDef[] all) { defs = all; for (int i = 0; i < all.Length; i++) all[i].index = i; }
         public static EffectDef FindEffectDef(GameObject prefab) => defs.FirstOrDefault(d => d.prefab == prefab);
     }
@@ -371,7 +358,6 @@ namespace RoR2
     {
         static SurvivorDef[] defs = new SurvivorDef[0], pending = new SurvivorDef[0];
         public static IEnumerable<SurvivorDef> allSurvivorDefs => defs;
-        public static int survivorCount => defs.Length;
         internal static void Set(SurvivorDef[] all) { pending = all; Init(); }
 
         static readonly On.RoR2.SurvivorCatalog.orig_Init init = () =>
@@ -380,7 +366,6 @@ namespace RoR2
             for (int i = 0; i < defs.Length; i++) defs[i].survivorIndex = (SurvivorIndex)i;
         };
         public static void Init() => On.HookEndpoints.Chain<On.RoR2.SurvivorCatalog.hook_Init, On.RoR2.SurvivorCatalog.orig_Init>(init)();
-        public static SurvivorDef FindSurvivorDefFromBody(GameObject body) => defs.FirstOrDefault(d => d.bodyPrefab == body);
         public static SurvivorDef FindSurvivorDef(string name) => defs.FirstOrDefault(d => d.cachedName == name);
     }
 

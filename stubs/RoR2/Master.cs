@@ -10,7 +10,7 @@ using UnityEngine.Networking;
 
 namespace RoR2
 {
-    public enum DeployableSlot { EngiMine, EngiTurret, None = 99 }
+    public enum DeployableSlot { EngiMine, EngiTurret }
 
     public class Deployable : MonoBehaviour
     {
@@ -54,7 +54,6 @@ namespace RoR2
 
         public Inventory inventory => GetComponent<Inventory>();
         public MinionOwnership minionOwnership => GetComponent<MinionOwnership>() ?? gameObject.AddComponent<MinionOwnership>();
-        public bool hasBody => body;
 
         void OnEnable() => instances.Add(this);
         void OnDisable() => instances.Remove(this);
@@ -161,7 +160,6 @@ namespace RoR2
 
         public int GetDeployableSameSlotLimit(DeployableSlot slot) =>
             DeployableAPI.limits.TryGetValue(slot, out var limit) ? limit(this, 1) : int.MaxValue;
-        public int GetDeployableCount(DeployableSlot slot) => deployables.Count(d => d.slot == slot && d.deployable);
 
         /// <summary>Server side of CharacterBody.SendConstructTurret: spawns the master as a minion of
         /// the builder's master, copying the owner's inventory.</summary>
@@ -185,7 +183,6 @@ namespace RoR2
     public class MinionOwnership : MonoBehaviour
     {
         public CharacterMaster ownerMaster { get; private set; }
-        public NetworkInstanceId ownerMasterId => ownerMaster ? ownerMaster.netId : default;
         MinionGroup group;
 
         public void SetOwner(CharacterMaster owner)
@@ -211,15 +208,10 @@ namespace RoR2
                 if (g == null) groups.Add(g = new MinionGroup(ownerId));
                 return g;
             }
-            public int memberCount => members.Count;
         }
     }
 
-    public struct EquipmentLocation
-    {
-        public int slot;
-        public int set;
-    }
+    public struct EquipmentLocation { }
 
     /// <summary>Item stacks indexed by ItemIndex.</summary>
     public class ItemCollection

@@ -30,7 +30,6 @@ namespace RoR2.Projectile
     public class ProjectileSimple : MonoBehaviour
     {
         public float desiredForwardSpeed = 60f;
-        public float lifetime = 5f;
         Vector3 velocity;
         bool stopped;
 

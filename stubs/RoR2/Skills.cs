@@ -51,7 +51,6 @@ namespace RoR2.Skills
         public struct Variant
         {
             public SkillDef skillDef;
-            public UnlockableDef unlockableDef;
             public ViewablesCatalog.Node viewableNode;
         }
         public Variant[] variants = new Variant[0];
@@ -75,11 +74,10 @@ namespace RoR2
 
     public class GenericSkill : MonoBehaviour
     {
-        public enum SkillOverridePriority { Default, Loadout, Upgrade, Network, Replacement, Contextual }
+        public enum SkillOverridePriority { Default, Upgrade, Replacement }
 
         public string skillName;
         public SkillFamily _skillFamily;
-        public bool hideInCharacterSelect;
         public SkillFamily skillFamily => _skillFamily;
 
         SkillDef baseSkillDef;
@@ -97,7 +95,6 @@ namespace RoR2
         public float baseRechargeInterval => skillDef ? skillDef.baseRechargeInterval : 0f;
         public float finalRechargeInterval => baseRechargeInterval * cooldownScale;
         public float cooldownRemaining => stock >= maxStock ? 0f : Math.Max(0f, finalRechargeInterval - rechargeStopwatch);
-        public SkillDef defaultSkillDef => skillFamily?.defaultSkillDef;
 
         /// <summary>The game's Start fills the stock.</summary>
         static readonly On.RoR2.GenericSkill.orig_Start start = self => self.stock = self.maxStock;
@@ -186,7 +183,6 @@ namespace RoR2
             public string skillNameToken;
             public string skillDescriptionToken;
             public Sprite icon;
-            public string keywordToken;
         }
 
         public GenericSkill primary, secondary, utility, special;
@@ -214,8 +210,6 @@ namespace RoR2
         EntityState nextState;
         internal EntityState nextStatePending => nextState;
 
-        public CharacterBody commonComponentsBody => GetComponent<CharacterBody>();
-
         void Start()
         {
             if (state == null && nextState == null && initialStateType.stateType != null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType));
@@ -238,15 +232,7 @@ namespace RoR2
 
         public void SetNextStateToMain() => SetNextState(EntityStateCatalog.InstantiateState(mainStateType.stateType));
 
-        public bool SetInterruptState(EntityState newState, InterruptPriority priority)
-        {
-            if (state != null && state.GetMinimumInterruptPriority() > priority) return false;
-            SetNextState(newState);
-            return true;
-        }
-
         public bool CanInterruptState(InterruptPriority priority) => (nextState ?? state) == null || (nextState ?? state).GetMinimumInterruptPriority() <= priority;
-        public bool IsInMainState() => state != null && state.GetType() == mainStateType.stateType;
 
         void FixedUpdate()
         {

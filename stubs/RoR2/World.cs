@@ -1,7 +1,7 @@
-// Stand-in for the game's world (RoR2, RoR2.Navigation, RoR2.UI, RoR2.CharacterAI,
-// RoR2.Projectile): runs and stages, the survivor pod and its vehicle seat, a node graph of ground
-// nodes, teleports, the event objects the plug-in hooks, the HUD's skill icons, the main menu, the
-// AI and projectiles.
+// Stand-in for the game's world (RoR2, RoR2.Navigation): the application object, runs with their
+// endings and difficulties, stages and scenes, a node graph of ground nodes, teleports, the survivor
+// pod and its vehicle seat, the event objects the plug-in hooks and the achievement registration
+// attribute.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,7 +76,7 @@ namespace RoR2
         public RuleBook ruleBook;
     }
 
-    public enum DifficultyIndex { Invalid = -1, Easy, Normal, Hard, Eclipse1 }
+    public enum DifficultyIndex { Easy, Normal, Hard, Eclipse1 }
 
     public class DifficultyDef
     {
@@ -136,7 +136,7 @@ namespace RoR2
 
     public class MapNodeGroup : MonoBehaviour
     {
-        public enum GraphType { Ground, Air, Rail }
+        public enum GraphType { Ground }
     }
 
     public class SceneInfo : MonoBehaviour
@@ -288,8 +288,8 @@ namespace RoR2
 
 namespace RoR2.Navigation
 {
-    [Flags] public enum HullMask { None = 0, Human = 1, Golem = 2, BeetleQueen = 4 }
-    [Flags] public enum NodeFlags : byte { None = 0, NoCeiling = 1, TeleporterOK = 2, NoCharacterSpawn = 4 }
+    [Flags] public enum HullMask { None = 0, Human = 1 }
+    [Flags] public enum NodeFlags : byte { None = 0 }
 
     /// <summary>Ground nodes at fixed positions.</summary>
     public class NodeGraph : ScriptableObject

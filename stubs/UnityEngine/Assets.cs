@@ -142,7 +142,6 @@ namespace UnityEngine.AddressableAssets
     {
         readonly T result;
         public AsyncOperationHandle(T result) { this.result = result; }
-        public T Result => result;
         public T WaitForCompletion() => result;
     }
 }

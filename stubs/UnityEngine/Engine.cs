@@ -243,7 +243,6 @@ namespace UnityEngine
             if (!co.done) coroutines.Add(co);
             return co;
         }
-        internal static void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
         internal static void StopCoroutines(MonoBehaviour owner) { foreach (var co in coroutines.Where(c => c.owner == (object)owner)) co.done = true; }
 
         static void Advance(Coroutine co)

@@ -1,13 +1,13 @@
 // Stand-in for the rest of UnityEngine the plug-in touches: a flat world for Physics (ground plane
-// at y = 0, colliders as spheres), renderers, materials, sprites, particle systems, Animator layers,
-// Input and Debug. Nothing is rendered or animated.
+// at y = 0, colliders as spheres), renderers, materials, sprites, particle systems, Animator layers
+// and Input. Nothing is rendered or animated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     public struct LayerMask
     {
@@ -21,8 +21,6 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Collider collider;
-        public Transform transform => collider?.transform;
     }
 
     /// <summary>A sphere of the given radius around its transform.</summary>
@@ -40,7 +38,6 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public bool useGravity = true;
-        public bool isKinematic;
     }
 
     /// <summary>The world is a ground plane at y = 0 on the layer Physics.worldLayer.</summary>
@@ -53,9 +50,6 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
             => SphereCast(origin, 0f, direction, out hit, maxDistance, layerMask, q);
-
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
-            => SphereCast(ray.origin, 0f, ray.direction, out hit, maxDistance, layerMask);
 
         /// <summary>Casts against the ground plane only: where the sphere first touches y = 0.</summary>
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
@@ -87,16 +81,13 @@ namespace UnityEngine
         readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         public Material() { }
         public Material(Material source) { name = source.name; foreach (var p in source.properties) properties[p.Key] = p.Value; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string property, Color value) => properties[property] = value;
         public Color GetColor(string property) => properties.TryGetValue(property, out var v) ? (Color)v : Color.white;
         public void SetTexture(string property, Texture value) => properties[property] = value;
-        public Texture GetTexture(string property) => properties.TryGetValue(property, out var v) ? (Texture)v : null;
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         /// <summary>As in Unity, reading material gives this renderer its own copy.</summary>
         public Material material
@@ -136,7 +127,6 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public ShapeModule shape => new ShapeModule(this);
-        public void Play() { isPlaying = true; isEmitting = true; }
         public void Stop(bool withChildren, ParticleSystemStopBehavior behavior)
         {
             foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
@@ -169,15 +159,12 @@ namespace UnityEngine
         readonly Dictionary<int, float> weights = new Dictionary<int, float>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public readonly List<string> playedStates = new List<string>();
-        public float speed = 1f;
 
         public int GetLayerIndex(string layerName) => Array.IndexOf(layers, layerName);
         public void SetLayerWeight(int index, float weight) => weights[index] = weight;
         public float GetLayerWeight(int index) => weights.TryGetValue(index, out var w) ? w : index == 0 ? 1f : 0f;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void Play(string stateName, int layer) => playedStates.Add(stateName);
-        public void Update(float deltaTime) { }
     }
 
     public enum KeyCode { None = 0 }
@@ -188,13 +175,6 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressedThisFrame = new HashSet<KeyCode>();
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
-    }
-
-    public static class Debug
-    {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("[Error] " + message);
     }
 }
 

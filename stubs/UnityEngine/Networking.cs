@@ -28,17 +28,11 @@ namespace UnityEngine.Networking
         public static bool active = true;
     }
 
-    public static class NetworkClient
-    {
-        public static bool active = true;
-    }
-
     public class NetworkIdentity : Behaviour
     {
         static uint nextId = 1;
         public NetworkInstanceId netId { get; } = new NetworkInstanceId(nextId++);
         public NetworkHash128 assetId { get; private set; }
-        public bool hasAuthority => true;
         public void SetDynamicAssetId(NetworkHash128 id) => assetId = id;
 
         /// <summary>The live scene object with this id, or null.</summary>
@@ -50,9 +44,6 @@ namespace UnityEngine.Networking
     {
         NetworkIdentity Identity => GetComponent<NetworkIdentity>() ?? gameObject.AddComponent<NetworkIdentity>();
         public NetworkInstanceId netId => Identity.netId;
-        public bool hasAuthority => true;
-        public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
         public void SetDirtyBit(uint bits) { }
     }
 
@@ -65,9 +56,6 @@ namespace UnityEngine.Networking
         public NetworkWriter() { writer = new BinaryWriter(stream); }
         public void Write(NetworkInstanceId id) => writer.Write(id.Value);
         public void Write(uint value) => writer.Write(value);
-        public void Write(int value) => writer.Write(value);
-        public void Write(float value) => writer.Write(value);
-        public void Write(bool value) => writer.Write(value);
         public void Write(string value) => writer.Write(value ?? "");
         public byte[] ToArray() { writer.Flush(); return stream.ToArray(); }
     }
@@ -78,9 +66,6 @@ namespace UnityEngine.Networking
         public NetworkReader(byte[] data) { reader = new BinaryReader(new MemoryStream(data)); }
         public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(reader.ReadUInt32());
         public uint ReadUInt32() => reader.ReadUInt32();
-        public int ReadInt32() => reader.ReadInt32();
-        public float ReadSingle() => reader.ReadSingle();
-        public bool ReadBoolean() => reader.ReadBoolean();
         public string ReadString() => reader.ReadString();
     }
 }

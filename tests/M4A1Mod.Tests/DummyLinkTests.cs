@@ -62,7 +62,6 @@ namespace M4A1Mod.Tests
             Assert.Equal(4, Copies().Count);
             Assert.DoesNotContain(copy, Copies());
             Assert.False(copy);
-            Assert.Empty(Engine.errors);
         }
 
         [Fact]

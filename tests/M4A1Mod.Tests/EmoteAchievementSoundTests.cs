@@ -26,7 +26,7 @@ namespace M4A1Mod.Tests
             Game.controls.special = true;
             Game.Step(0.1f);
             Game.controls.special = false;
-            var copy = Survivors.M4A1.Utils.M4A1.GetChildDummyLinks(body).Single().GetBody();
+            var copy = GameFixture.Copies().Single().GetBody();
             var children = body.modelLocator.modelTransform.GetComponent<ChildLocator>();
 
             CustomEmotesAPI.PlayAnimation("Dance", Mapper(body));
@@ -39,7 +39,6 @@ namespace M4A1Mod.Tests
 
             var wheel = CustomEmotesAPI.PullUpWheel(Mapper(body));
             Assert.StartsWith("emoteWheelIcon", wheel.transform.Find("Center").GetComponent<UnityEngine.UI.Image>().overrideSprite.name);
-            Assert.Empty(Engine.errors);
         }
 
         [Fact]
@@ -58,7 +57,6 @@ namespace M4A1Mod.Tests
 
             Play("M4A1", DifficultyIndex.Hard, RoR2Content.GameEndings.MainEnding);
             Assert.Contains(Mastery.unlockableIdentifier, AchievementManager.unlockables);
-            Assert.Empty(Engine.errors);
         }
 
         [Fact]

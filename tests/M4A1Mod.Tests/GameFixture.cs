@@ -7,9 +7,17 @@ using StandIn;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: M4A1Mod.Tests.NoPlayerLoopErrors]
 
 namespace M4A1Mod.Tests
 {
+    /// <summary>Fails every test during which the player loop recorded an error.</summary>
+    public class NoPlayerLoopErrorsAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(System.Reflection.MethodInfo test) => UnityEngine.Engine.errors.Clear();
+        public override void After(System.Reflection.MethodInfo test) => Assert.Empty(UnityEngine.Engine.errors);
+    }
+
     /// <summary>
     /// The plug-in keeps static state, as in the game, so it is loaded once per test process the
     /// way the host loads it: the optional plug-ins' stand-ins, then the plug-in, then content.

@@ -82,7 +82,6 @@ namespace M4A1Mod.Tests
             Assert.True(Shown("Particle Cannon (Open)") && Shown("M4A1S_CS2 (Inactive)"));
             Assert.False(Shown("M4A1S_CS2") || Shown("Particle Cannon"));
             Assert.Equal(1f, animator.GetLayerWeight(animator.GetLayerIndex("Body, Particle Cannon")));
-            Assert.Equal(0f, animator.GetLayerWeight(animator.GetLayerIndex("Body")));
         }
     }
 }

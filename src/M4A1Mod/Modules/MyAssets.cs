@@ -37,14 +37,7 @@ namespace M4A1Mod.Modules
         /// </summary>
         public static GameObject LoadEffect(AssetBundle assetBundle, string resourceName, string soundName, bool parentToTransform)
         {
-            GameObject asset = assetBundle.LoadAsset<GameObject>(resourceName);
-            if (!asset)
-            {
-                Log.Error($"effect '{resourceName}' is not in the asset bundle");
-                return null;
-            }
-
-            GameObject effect = PrefabAPI.InstantiateClone(asset, resourceName, true);
+            GameObject effect = PrefabAPI.InstantiateClone(assetBundle.LoadAsset<GameObject>(resourceName), resourceName, true);
 
             if (!effect.GetComponent<NetworkIdentity>())
             {

@@ -14,7 +14,8 @@ namespace M4A1Mod.Modules
         /// <summary>
         /// A clone of the game's Commando body with <paramref name="modelPrefab"/> put in place of
         /// Commando's model (under the same model base, so camera pivot and aim origin stay) and
-        /// the stats, tokens and looks from <paramref name="bodyInfo"/>.
+        /// the stats, tokens and looks from <paramref name="bodyInfo"/>; the stats it does not name
+        /// stay Commando's.
         /// </summary>
         public static GameObject CreateBodyPrefab(GameObject modelPrefab, BodyInfo bodyInfo)
         {
@@ -46,38 +47,14 @@ namespace M4A1Mod.Modules
             body.baseMaxHealth = bodyInfo.maxHealth;
             body.baseRegen = bodyInfo.healthRegen;
             body.baseArmor = bodyInfo.armor;
-            body.baseMaxShield = bodyInfo.shield;
             body.baseDamage = bodyInfo.damage;
-            body.baseAttackSpeed = bodyInfo.attackSpeed;
-            body.baseCrit = bodyInfo.crit;
             body.baseMoveSpeed = bodyInfo.moveSpeed;
-            body.baseAcceleration = bodyInfo.acceleration;
-            body.baseJumpPower = bodyInfo.jumpPower;
             body.baseJumpCount = bodyInfo.jumpCount;
 
-            // With autoCalculateLevelStats the growth follows the game's usual rule: +30% health
-            // and shield, +20% regen and damage per level; otherwise the BodyInfo growth is used.
             body.autoCalculateLevelStats = bodyInfo.autoCalculateLevelStats;
-            if (bodyInfo.autoCalculateLevelStats)
-            {
-                body.levelMaxHealth = Mathf.Round(bodyInfo.maxHealth * 0.3f);
-                body.levelMaxShield = Mathf.Round(bodyInfo.shield * 0.3f);
-                body.levelRegen = bodyInfo.healthRegen * 0.2f;
-                body.levelDamage = bodyInfo.damage * 0.2f;
-                body.levelArmor = 0f;
-            }
-            else
-            {
-                body.levelMaxHealth = bodyInfo.healthGrowth;
-                body.levelMaxShield = bodyInfo.shieldGrowth;
-                body.levelRegen = bodyInfo.regenGrowth;
-                body.levelDamage = bodyInfo.damageGrowth;
-                body.levelArmor = bodyInfo.armorGrowth;
-            }
-            body.levelAttackSpeed = 0f;
-            body.levelCrit = 0f;
-            body.levelMoveSpeed = 0f;
-            body.levelJumpPower = 0f;
+            body.levelMaxHealth = bodyInfo.healthGrowth;
+            body.levelRegen = bodyInfo.regenGrowth;
+            body.levelDamage = bodyInfo.damageGrowth;
 
             return bodyPrefab;
         }
@@ -95,7 +72,6 @@ namespace M4A1Mod.Modules
             }
 
             characterModel.body = body;
-            characterModel.autoPopulateLightInfos = true;
 
             ChildLocator childLocator = model.GetComponent<ChildLocator>();
             List<CharacterModel.RendererInfo> rendererInfos = new List<CharacterModel.RendererInfo>();
@@ -104,11 +80,7 @@ namespace M4A1Mod.Modules
             {
                 Transform child = childLocator.FindChild(customRendererInfo.childName);
                 Renderer renderer = child ? child.GetComponent<Renderer>() : null;
-                if (!renderer)
-                {
-                    Log.Error($"{model.name}: no renderer child named '{customRendererInfo.childName}'");
-                    continue;
-                }
+                if (!renderer) continue;
 
                 rendererInfos.Add(new CharacterModel.RendererInfo
                 {
