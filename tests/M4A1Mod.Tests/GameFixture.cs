@@ -80,6 +80,8 @@ namespace M4A1Mod.Tests
             Game.Step(0.05f);
         }
 
+        public static void Kill(CharacterBody body) => body.healthComponent.TakeDamage(new DamageInfo { damage = 1e6f });
+
         public static bool Playing(string eventName) => AkSoundEngine.posted.Exists(p => p.eventName == eventName && !p.stopped);
 
         /// <summary>Runs the example host in its own process, for config read at load time.</summary>

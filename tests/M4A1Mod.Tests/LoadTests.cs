@@ -13,6 +13,15 @@ namespace M4A1Mod.Tests
 {
     public class LoadTests
     {
+        /// <summary>A new config folder whose .cfg holds the given lines.</summary>
+        static string ConfigFolder(string cfg)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "m4a1-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "com.Torvifen.M4A1.cfg"), cfg);
+            return folder;
+        }
+
         [Fact]
         public void LoadingRegistersTheSurvivorWithItsContent()
         {
@@ -46,9 +55,7 @@ namespace M4A1Mod.Tests
         [Fact]
         public void ConfigFileValueIsWhatTheGameUsesAfterRestart()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "m4a1-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "com.Torvifen.M4A1.cfg"), "[Skills - Assault Rifle]\nMax Ammo = 12\n");
+            string folder = ConfigFolder("[Skills - Assault Rifle]\nMax Ammo = 12\n");
             string output = GameFixture.RunExample("--config", folder);
             Assert.Contains("M4A1AssaultRifle (12 stock)", output);
             Assert.Contains("12 rounds", output);
@@ -58,9 +65,7 @@ namespace M4A1Mod.Tests
         [Fact]
         public void GrenadeDamageSettingsApplyOnceToTheHitAndNotToTheFire()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "m4a1-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "com.Torvifen.M4A1.cfg"), "[Skills - Grenades (Incendiary)]\nContact Damage (%) = 200\n[Skills - Grenades (Smoke)]\nDamage (%) = 200\n");
+            string folder = ConfigFolder("[Skills - Grenades (Incendiary)]\nContact Damage (%) = 200\n[Skills - Grenades (Smoke)]\nDamage (%) = 200\n");
             Assert.Contains("Threw M4A1IncendiaryGrenade: enemy took 20, 30, 30, 30, 30, 30, 30, 30, 30, 30, 30" + Environment.NewLine, GameFixture.RunExample("--config", folder, "--secondary", "2"));
             Assert.Contains("Threw M4A1SmokeGrenade: enemy took 20" + Environment.NewLine, GameFixture.RunExample("--config", folder, "--secondary", "3"));
         }

@@ -27,7 +27,7 @@ namespace M4A1Mod.Tests
             return Copies();
         }
 
-        static void Kill(CharacterBody body) => body.healthComponent.TakeDamage(new DamageInfo { damage = 1e6f });
+        static void Kill(CharacterBody body) => GameFixture.Kill(body);
         static bool Said(string quote) => PointSoundManager.emitted.Exists(e => e.eventName == quote);
 
         [Fact]

@@ -22,7 +22,7 @@ namespace M4A1Mod.Tests
             Assert.Equal("1.9", special.cooldownText.text);
 
             Game.Step(2f);
-            m4a1.healthComponent.TakeDamage(new DamageInfo { damage = 1e6f });
+            GameFixture.Kill(m4a1);
             Game.Step(4.6f);
             Assert.True(Game.localBody != m4a1 && Game.localBody.HasBuff(Buffs.respawnSicknessDebuff));
             var sickSprite = Assets.assetBundle.LoadAsset<Sprite>("respawnSickness");
