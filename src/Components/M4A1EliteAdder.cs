@@ -28,8 +28,8 @@ namespace M4A1Mod.Survivors.M4A1.Components {
                 }
             }
 
-            // Create random iteration pattern
-            BuffIndex[] rawEliteBuffIndices = BuffCatalog.eliteBuffIndices;
+            // Create random iteration pattern on a copy, leaving the catalog's order as it is
+            BuffIndex[] rawEliteBuffIndices = BuffCatalog.eliteBuffIndices.ToArray();
 
             for(int i = rawEliteBuffIndices.Count() - 1; i >= 0; i--) {
                 int randomizedIndex = UnityEngine.Random.RandomRangeInt(0, i + 1);

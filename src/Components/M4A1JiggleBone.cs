@@ -27,6 +27,8 @@ namespace M4A1Mod.Survivors.M4A1.Components {
         }
 
         void LateUpdate() {
+            // A paused frame has no time to divide the movement by, so the bone keeps its pose.
+            if(Time.deltaTime == 0f) return;
             Vector3 moveDelta = transform.position - lastPosition;
             // warbling issue prevention
             velocity = Vector3.Lerp(velocity, moveDelta / Time.deltaTime, (1 - stiffness) * 20);

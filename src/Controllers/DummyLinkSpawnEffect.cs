@@ -46,6 +46,11 @@ namespace M4A1Mod.Survivors.M4A1.Controllers
             transform.localScale = scaleStart;
             transform.GetComponent<MeshRenderer>().material.SetColor("_TintColor", colourStart);
         }
+        public void OnDestroy()
+        {
+            // Reading material gave this object its own copy, which goes with it.
+            Destroy(transform.GetComponent<MeshRenderer>().material);
+        }
         public void Update()
         {
             timer += Time.deltaTime;

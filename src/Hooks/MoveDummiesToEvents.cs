@@ -265,9 +265,9 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                     // A new stagger component is added per clone per event, so repeated events add
                     // several components.
                     M4A1StaggerFunction staggerFunction = dummyMaster.gameObject.AddComponent<M4A1StaggerFunction>();
-                    // targetTransform is resolved when the delayed teleport runs, falling back to
-                    // the owner if it was destroyed meanwhile.
-                    staggerFunction.DelayFunction(() => Teleport(nodeGraph, targetTransform ?? mainBody.transform, dummyBody), 120);
+                    // targetTransform is resolved when the teleport is scheduled, falling back to
+                    // the owner if it was destroyed by then.
+                    staggerFunction.DelayFunction(() => Teleport(nodeGraph, targetTransform ? targetTransform : mainBody.transform, dummyBody), 120);
                 }
             }
         }
@@ -300,6 +300,9 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
                 foundNodes = FindNodesWithConditions();
             }
+
+            // The clone may have been destroyed during the waits; then there is nothing to move.
+            if (!dummyBody) yield break;
 
             // If the chosen node has no position, another random node is tried; the loop only ends
             // after a successful teleport.

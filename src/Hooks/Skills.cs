@@ -1,3 +1,4 @@
+using System.Linq;
 using R2API;
 using RoR2;
 using RoR2.Skills;
@@ -383,9 +384,11 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                         var dummyStacks = dummyItems.GetNonZeroIndicesSpan();
                         bool inventoryChanged = false;
 
-                        // A different count of distinct items is enough to rebuild without
-                        // comparing values.
-                        if (dummyStacks.Length != nonZeroItems.Length)
+                        // A different count of distinct items, leaving out her blacklisted items
+                        // and the change filter, is enough to rebuild without comparing values.
+                        var changeFilter = Constants.DummyLink.Skill.inventoryChangeFilter;
+                        int ownerDistinct = nonZeroItems.ToArray().Count(item => stackValues[(int)item] != 0 && !changeFilter.Contains(item));
+                        if (dummyStacks.ToArray().Count(item => !changeFilter.Contains(item)) != ownerDistinct)
                         {
                             inventoryChanged = true;
                         }

@@ -161,7 +161,8 @@ namespace RoR2
         };
 
         /// <summary>Each bullet flies along its own direction within the spread cone; hurt boxes it
-        /// meets are hit in order until one is on the stopper mask; the ground stops it too.</summary>
+        /// meets are hit in order until one is on the stopper mask; the ground stops it too and is
+        /// reported as a hit with no hurt box.</summary>
         public void Fire()
         {
             fired.Add(this);
@@ -176,12 +177,18 @@ namespace RoR2
                     .Select(h => (box: h, distance: RayDistance(origin, direction, h.worldCenter, h.radius + radius)))
                     .Where(h => h.distance >= 0f && h.distance <= range)
                     .OrderBy(h => h.distance).ToList();
+                bool stopped = false;
                 foreach (var (box, distance) in hits)
                 {
                     if (TeamComponent.GetObjectTeam(box.healthComponent.gameObject) == ownerTeam && ownerTeam != TeamIndex.None) continue;
                     var hit = new BulletHit { direction = direction, point = origin + direction * distance, distance = distance, collider = box, hitHurtBox = box, entityObject = box.healthComponent.gameObject };
                     hitCallback(this, ref hit);
-                    if ((stopperMask & (1 << box.gameObject.layer)) != 0) break;
+                    if (stopped = (stopperMask & (1 << box.gameObject.layer)) != 0) break;
+                }
+                if (!stopped && range < maxDistance)
+                {
+                    var worldHit = new BulletHit { direction = direction, point = ground.point, distance = ground.distance };
+                    hitCallback(this, ref worldHit);
                 }
                 if (tracerEffectPrefab) EffectManager.SpawnEffect(tracerEffectPrefab, new EffectData { origin = origin + direction * range, start = origin }, true);
             }

@@ -189,8 +189,10 @@ namespace UnityEngine
             if (!obj) return;
             if (obj is GameObject g)
             {
-                foreach (var t in g.transform.SelfAndDescendants().Reverse().ToList())
-                    foreach (var c in t.gameObject.components.ToList()) DestroyComponent(c);
+                // Every part gets its OnDestroy while its siblings can still be found.
+                var parts = g.transform.SelfAndDescendants().Reverse().SelectMany(t => t.gameObject.components.ToList()).ToList();
+                foreach (var c in parts) DestroyComponent(c);
+                foreach (var c in parts) c.destroyed = true;
                 g.transform.GetParent()?.children.Remove(g.transform);
                 RemoveRoot(g);
                 dontDestroyOnLoad.Remove(g);
@@ -199,7 +201,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Transform) DestroyNow(c.gameObject);
-                else { DestroyComponent(c); c.gameObject.components.Remove(c); }
+                else { DestroyComponent(c); c.destroyed = true; c.gameObject.components.Remove(c); }
             }
             else obj.destroyed = true;
         }
@@ -213,7 +215,6 @@ namespace UnityEngine
                 started.Remove(b);
                 if (b is MonoBehaviour mb) { StopCoroutines(mb); CancelInvoke(mb); }
             }
-            c.destroyed = true;
         }
 
         internal static void MarkDontDestroyOnLoad(Object obj)

@@ -116,9 +116,13 @@ namespace M4A1Mod.Tests
             {
                 Give("Syringe");
                 Give("FreeChest");
+                // Filtered items on her and one the change check skips on the copy rebuild nothing.
+                copy.GiveItemPermanent(DLC1Content.Items.GummyCloneIdentifier);
+                Give("TreasureCache");
             }
             finally { keepUpdated.Value = false; }
             Assert.Equal((1, 1, 1, 0), (Count(copy, "Crowbar"), Count(copy, "Hoof"), Count(copy, "Syringe"), Count(copy, "FreeChest")));
+            Assert.Equal(1, copy.GetItemCountPermanent(DLC1Content.Items.GummyCloneIdentifier));
         }
 
         [Fact]

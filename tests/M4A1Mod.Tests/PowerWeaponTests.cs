@@ -41,6 +41,14 @@ namespace M4A1Mod.Tests
             }
             Assert.All(BlastAttack.fired, b => Assert.Equal(8f, b.radius));
 
+            // A shot at the ground blasts once where it lands.
+            Game.Step(2f);
+            int blasts = BlastAttack.fired.Count;
+            m4a1.transform.position = new Vector3(0f, 40f, 0f);
+            Game.controls.aimDirection = new Vector3(0f, -1f, 1f).normalized;
+            Press(b => Game.controls.primary = b);
+            Assert.Equal(blasts + 1, BlastAttack.fired.Count);
+
             Game.Step(8f);
             Assert.False(m4a1.HasBuff(Buffs.particleCannonBuff));
             Assert.Same(SkillDefs.particleCannon, m4a1.skillLocator.primary.skillDef);

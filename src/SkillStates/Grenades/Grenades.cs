@@ -49,7 +49,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
             base.OnEnter();
             if (!Utils.M4A1.isPlayer(characterBody))
             {
-                base.OnExit();
+                outer.SetNextStateToMain();
             }
         }
 
@@ -106,8 +106,9 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
                 {
                     yield return new WaitForSeconds(staggerDelay);
 
-                    // The helper may have died during the delay; then it skips its throw.
-                    if (minion == null)
+                    // The helper or its body may have died during the delay; then it skips its
+                    // throw.
+                    if (minion == null || minion.GetBody() == null)
                     {
                         yield break;
                     }

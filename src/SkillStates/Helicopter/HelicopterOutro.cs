@@ -227,8 +227,8 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Helicopter
             childLocator.FindChild("CameraForward").transform.position += heightVerticalOffsetVector;
 
             helicopterObject = childLocator.FindChild("HelicopterObject");
-            // Starts 80 units behind and 40 units below the model: subtracting the difference
-            // lowers the helicopter.
+            // Starts 80 units behind and 40 units above the model: the vertical offset is
+            // subtracted inside the difference, so it raises the helicopter.
             helicopterObject.position -= modelLocator.modelTransform.forward * startHorizontalOffset
                 - new Vector3(0, startVerticalOffset, 0);
 

@@ -125,21 +125,21 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon
                         hitCallback = delegate (BulletAttack attack, ref BulletAttack.BulletHit hitInfo)
                         {
                             bool result = RoR2.BulletAttack.DefaultHitCallbackImplementation(attack, ref hitInfo);
-                            MakeBlastAttack(hitInfo.point, criticalHit);
+                            if (hitInfo.hitHurtBox) MakeBlastAttack(hitInfo.point, criticalHit);
                             return result;
                         }
                     }.Fire();
 
-                    // A blast at the world hit point is added as well, so one that is also
-                    // reported as a bullet hit can blast twice.
+                    // The blast at the world hit point comes from the probe alone; the hit
+                    // callback blasts only where the bullet meets a hurt box.
                     if (hitSomething)
                     {
                         MakeBlastAttack(raycastHit.point, criticalHit);
                     }
 
                     AddRecoil(-1f * recoil, -2f * recoil, -0.5f * recoil, 0.5f * recoil);
-                    // Recoil pushes the body along the aim direction with a positive selfForce, so
-                    // aiming down lifts the player.
+                    // Recoil pushes the body against the aim direction, since selfForce is the
+                    // negated setting, so aiming down lifts the player.
                     PropelSelf(aimRay);
 
                     // Once the buff has run out the primary returns to normal after this shot.

@@ -251,7 +251,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon.Minigun
                 }
             }
 
-            if (fixedAge >= Constants.Minigun.windupTime / GetAttackSpeed())
+            if (isAuthority && fixedAge >= Constants.Minigun.windupTime / GetAttackSpeed())
             {
                 if (fireDown)
                 {
