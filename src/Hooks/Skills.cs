@@ -371,6 +371,8 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                     {
                         stackValues[(int)blacklistedItem] = 0;
                     }
+                    var changeFilter = Constants.DummyLink.Skill.inventoryChangeFilter;
+                    int ownerDistinct = nonZeroItems.ToArray().Count(item => stackValues[(int)item] != 0 && !changeFilter.Contains(item));
 
                     Log.DebugConditional("Iterating over dummylinks...", Log.DebugLevel.ReallySpammy);
                     foreach (var instance in temporaryDummies)
@@ -386,8 +388,6 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
                         // A different count of distinct items, leaving out her blacklisted items
                         // and the change filter, is enough to rebuild without comparing values.
-                        var changeFilter = Constants.DummyLink.Skill.inventoryChangeFilter;
-                        int ownerDistinct = nonZeroItems.ToArray().Count(item => stackValues[(int)item] != 0 && !changeFilter.Contains(item));
                         if (dummyStacks.ToArray().Count(item => !changeFilter.Contains(item)) != ownerDistinct)
                         {
                             inventoryChanged = true;
