@@ -14,7 +14,6 @@ namespace M4A1Mod.Survivors.M4A1.Networking
         NetworkInstanceId charnetID;
         uint soundNum;
         string soundStr;
-        GameObject bodyObj;
 
         public PlaySoundNetworkRequest()
         {

@@ -6,7 +6,7 @@ using M4A1Mod.Survivors.M4A1.Utils;
 using UnityEngine;
 using EntityStates;
 using M4A1Mod.Survivors.M4A1.Constants;
-using Destruction = EntityStates.Toolbot.AimStunDrone;
+using AimStunDrone = EntityStates.Toolbot.AimStunDrone;
 using Object = UnityEngine.Object;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
     /// </summary>
     public class Base : AimThrowableBase
     {
-        private new static Destruction goodState;
+        private static AimStunDrone visualizerSource;
 
         public float baseDuration = 0.65f;
 
@@ -57,9 +57,9 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
         {
 
             // One shared instance only supplies the arc and endpoint visualiser prefabs.
-            if (goodState == null) goodState = new Destruction();
-            arcVisualizerPrefab = goodState.arcVisualizerPrefab;
-            endpointVisualizerPrefab = goodState.endpointVisualizerPrefab;
+            if (visualizerSource == null) visualizerSource = new AimStunDrone();
+            arcVisualizerPrefab = visualizerSource.arcVisualizerPrefab;
+            endpointVisualizerPrefab = visualizerSource.endpointVisualizerPrefab;
             maxDistance = Constants.Grenades.General.maxThrowingDistance;
             rayRadius = 1f;
             // The endpoint marker matches the explosion radius; the projectile prefab must be set
@@ -70,7 +70,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
 
         public override void FixedUpdate()
         {
-            if ((bool)characterBody)
+            if (characterBody)
             {
                 characterBody.SetAimTimer(0.25f);
             }
@@ -162,14 +162,14 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
             }
 
             Vector3 position = body.transform.position;
-            float nearestTarget = Mathf.Infinity;
+            float nearestSqrDistance = Mathf.Infinity;
             foreach (HurtBox hurtBox in targets)
             {
-                Vector3 value = hurtBox.transform.position;
-                if (nearestTarget > (value - position).sqrMagnitude)
+                Vector3 targetPosition = hurtBox.transform.position;
+                if (nearestSqrDistance > (targetPosition - position).sqrMagnitude)
                 {
-                    nearestTarget = (value - position).sqrMagnitude;
-                    destination = value;
+                    nearestSqrDistance = (targetPosition - position).sqrMagnitude;
+                    destination = targetPosition;
                 }
             }
         }
@@ -187,9 +187,9 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Grenades
             Vector2 horizontalDisplacementVector = new Vector2(deltaTargetPosition.x, deltaTargetPosition.z);
             float horizontalDistance = horizontalDisplacementVector.magnitude;
             float initialYSpeed = RoR2.Trajectory.CalculateInitialYSpeed(horizontalDistance / speed, deltaTargetPosition.y);
-            Vector3 bigBoyVector = new Vector3(horizontalDisplacementVector.x / horizontalDistance * speed, initialYSpeed, horizontalDisplacementVector.y / horizontalDistance * speed);
-            speedOverride = bigBoyVector.magnitude;
-            finalRay = new Ray(origin, bigBoyVector / speedOverride);
+            Vector3 launchVelocity = new Vector3(horizontalDisplacementVector.x / horizontalDistance * speed, initialYSpeed, horizontalDisplacementVector.y / horizontalDistance * speed);
+            speedOverride = launchVelocity.magnitude;
+            finalRay = new Ray(origin, launchVelocity / speedOverride);
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()

@@ -22,12 +22,8 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Helicopter
         {
             base.OnEnter();
             currentPassengerBody = base.vehicleSeat.currentPassengerBody;
-            System.Action<HelicopterExit, CharacterBody> action = HelicopterExit.onEnter;
-            if (action != null)
-            {
-                // Subscribers receive null when there is no vehicle seat.
-                action(this, (base.vehicleSeat != null) ? currentPassengerBody : null);
-            }
+            // Subscribers receive null when there is no vehicle seat.
+            HelicopterExit.onEnter?.Invoke(this, (base.vehicleSeat != null) ? currentPassengerBody : null);
             if (NetworkServer.active && currentPassengerBody)
             {
                 currentPassengerBody.RemoveBuff(Buffs.introStateBuff);
@@ -65,7 +61,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Helicopter
         {
             base.OnEnter();
 
-            base.vehicleSeat.handleVehicleExitRequestServer.AddCallback(new CallbackCheck<bool, GameObject>.CallbackDelegate(HandleVehicleExitRequest));
+            base.vehicleSeat.handleVehicleExitRequestServer.AddCallback(HandleVehicleExitRequest);
 
             childLocator = base.survivorPodController?.gameObject.GetComponent<ChildLocator>();
 
@@ -158,7 +154,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Helicopter
         {
             // The callback must be removed here, or the seat would keep calling into this finished
             // state.
-            base.vehicleSeat.handleVehicleExitRequestServer.RemoveCallback(new CallbackCheck<bool, GameObject>.CallbackDelegate(HandleVehicleExitRequest));
+            base.vehicleSeat.handleVehicleExitRequestServer.RemoveCallback(HandleVehicleExitRequest);
             survivorPodController.exitAllowed = false;
         }
     }

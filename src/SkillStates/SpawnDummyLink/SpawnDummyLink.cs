@@ -50,9 +50,9 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.SpawnDummyLink
 
                 // The hook must be installed before the spawn request so the new master can be
                 // modified as it is built.
-                if ((bool)component)
+                if (component)
                 {
-                    component.modifyDummyLinkFunction = new M4A1DummyLinkSpawnModify.ModifyDummyLink(ModifyDummyLink);
+                    component.modifyDummyLinkFunction = ModifyDummyLink;
                 }
                 characterBody.SendConstructTurret(characterBody, point, quaternion, MasterCatalog.FindMasterIndex(AI.dummyLinkMaster));
                 EffectManager.SimpleMuzzleFlash(EntityStates.Captain.Weapon.CallAirstrikeBase.muzzleFlashEffect, gameObject, "RifleMuzzle", false);
@@ -97,10 +97,10 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.SpawnDummyLink
         {
             // The cooldown buff length follows the skill slot's cooldown scale; a zero or negative
             // result adds no buff.
-            float num = Constants.DummyLink.Skill.forcedCooldown * activatorSkillSlot.cooldownScale;
-            if (num > 0)
+            float cooldownDuration = Constants.DummyLink.Skill.forcedCooldown * activatorSkillSlot.cooldownScale;
+            if (cooldownDuration > 0)
             {
-                characterBody.AddTimedBuff(Buffs.dummyLinkSpawnCooldown, num);
+                characterBody.AddTimedBuff(Buffs.dummyLinkSpawnCooldown, cooldownDuration);
             }
         }
     }

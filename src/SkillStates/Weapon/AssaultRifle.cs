@@ -77,7 +77,7 @@ internal class AssaultRifle : EntityStates.BaseSkillState
 
                 new BulletAttack
                 {
-                    bulletCount = 0x1,
+                    bulletCount = 1,
                     aimVector = aimRay.direction,
                     origin = aimRay.origin,
                     damage = FinalDamage(isPlayer),

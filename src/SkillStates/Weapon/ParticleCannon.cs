@@ -59,8 +59,6 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon
 
                 EffectManager.SimpleMuzzleFlash(Assets.particleCannonMuzzleFlashEffect, base.gameObject, muzzleString, false);
 
-                GameObject tracerEffect = Assets.particleCannonTracerEffect;
-
                 if (isAuthority)
                 {
                     Ray aimRay = GetAimRay();
@@ -91,7 +89,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon
 
                     new BulletAttack
                     {
-                        bulletCount = 0x1,
+                        bulletCount = 1,
                         aimVector = direction,
                         origin = muzzlePos,
                         damage = ParticleCannon.damageDirectCoefficient * damageStat,
@@ -117,7 +115,7 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon
                         radius = 1f,
                         sniper = false,
                         weapon = null,
-                        tracerEffectPrefab = tracerEffect,
+                        tracerEffectPrefab = Assets.particleCannonTracerEffect,
                         spreadPitchScale = 0f,
                         spreadYawScale = 0f,
                         queryTriggerInteraction = QueryTriggerInteraction.UseGlobal,
@@ -158,17 +156,15 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon
 
         void PropelSelf(Ray aimRay)
         {
-            float force = M4A1Mod.Survivors.M4A1.Constants.ParticleCannon.selfForce;
+            float selfForce = M4A1Mod.Survivors.M4A1.Constants.ParticleCannon.selfForce;
 
             // Knockback is scaled by the air multiplier only while the body is airborne.
             if (!characterMotor.isGrounded)
             {
-                force *= M4A1Mod.Survivors.M4A1.Constants.ParticleCannon.selfForceAirMultiplier;
+                selfForce *= M4A1Mod.Survivors.M4A1.Constants.ParticleCannon.selfForceAirMultiplier;
             }
 
-            Vector3 vector = aimRay.direction * force;
-
-            characterMotor.ApplyForce(vector, alwaysApply: true);
+            characterMotor.ApplyForce(aimRay.direction * selfForce, alwaysApply: true);
         }
 
         void MakeBlastAttack(Vector3 location, bool isCrit)

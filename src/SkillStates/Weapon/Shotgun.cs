@@ -115,7 +115,7 @@ internal class Shotgun : EntityStates.BaseSkillState
                 // Both volleys share a single crit roll, so all pellets crit together.
                 CreateBulletAttack(
                     aimRay,
-                    (int) M4A1Mod.Survivors.M4A1.Constants.Shotgun.pelletCount - 1,
+                    M4A1Mod.Survivors.M4A1.Constants.Shotgun.pelletCount - 1,
                     M4A1Mod.Survivors.M4A1.Constants.Shotgun.maxSpread,
                     criticalHit
                 ).Fire();

@@ -99,13 +99,12 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon.Minigun
                 return;
             }
             Ray aimRay = GetAimRay();
-            float dmgMult = Constants.Minigun.damage;
             BulletAttack bulletAttack = new BulletAttack
             {
                 bulletCount = (uint)Constants.Minigun.pelletsPerVolley,
                 aimVector = aimRay.direction,
                 origin = aimRay.origin,
-                damage = damageStat * dmgMult,
+                damage = damageStat * Constants.Minigun.damage,
                 damageColorIndex = DamageColorIndex.Default,
                 damageType = new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, damageSource),
             };
@@ -141,13 +140,12 @@ namespace M4A1Mod.Survivors.M4A1.SkillStates.Weapon.Minigun
         }
 
         /// <summary>
-        /// Pushes the shooter along the aim direction each volley; self_force sign decides whether
-        /// this is toward or away from the aim.
+        /// Pushes the shooter along the aim direction each volley; the sign of the self force decides
+        /// whether this is toward or away from the aim.
         /// </summary>
         private void PropelSelf(Ray aimRay)
         {
-            float self_force = Constants.Minigun.selfForce;
-            Vector3 v = aimRay.direction * self_force;
+            Vector3 v = aimRay.direction * Constants.Minigun.selfForce;
             if(characterMotor.isGrounded)
             {
                 // On the ground the vertical part is dropped so firing up or down cannot launch or
