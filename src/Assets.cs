@@ -356,9 +356,8 @@ namespace M4A1Mod.Survivors.M4A1
             Transform tracerHead = particleCannonTracerEffect.transform.Find("TracerHead");
             // Scaling by zero hides the tracer's head and leaves only the beam trail.
             tracerHead.localScale *= 0f;
-            var tmpColor = Color.green; // RGB for green
             var main = tracerObj.GetComponent<ParticleSystem>().main;
-            main.startColor = tmpColor; // Set the gradient
+            main.startColor = Color.green; // Set the gradient
 
             EffectComponent tracerEffectComponent = particleCannonTracerEffect.GetComponent<EffectComponent>();
             tracerEffectComponent.soundName = "m4a1_particle_cannon_impact";
@@ -380,9 +379,8 @@ namespace M4A1Mod.Survivors.M4A1
 
             Transform ring = particleCannonMuzzleFlashEffect.transform.Find("Ring");
             ring.localScale *= 0.5f;
-            tmpColor = Color.green; // RGB for green
             main = ring.gameObject.GetComponent<ParticleSystem>().main;
-            main.startColor = tmpColor; // Set the gradient
+            main.startColor = Color.green; // Set the gradient
 
             EffectComponent particleCannonMuzzleFlashEffectComponent = particleCannonMuzzleFlashEffect.GetComponent<EffectComponent>();
             particleCannonMuzzleFlashEffectComponent.soundName = "m4a1_particle_cannon_shoot";
@@ -453,8 +451,7 @@ namespace M4A1Mod.Survivors.M4A1
             Transform tracerHead = dummyLinkSpawnTriggerEffect.transform.Find("TracerHead");
             tracerHead.localScale *= 0f;
             var main = tracerObj.GetComponent<ParticleSystem>().main;
-            var tmpColor = new Color(1f, 0.24f, 0f);
-            main.startColor = tmpColor; // Set the gradient
+            main.startColor = new Color(1f, 0.24f, 0f); // Set the gradient
 
 
 

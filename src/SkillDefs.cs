@@ -132,7 +132,7 @@ namespace M4A1Mod.Survivors.M4A1
 
             #region Secondary
             // Stun Grenade
-            string[] debugKeywordsGrenade = new string[]
+            string[] grenadeKeywordTokens = new string[]
             {
                 TORVIFEN_M4A1_PREFIX + "KEYWORD_DUMMIES_USES_TOGETHER",
                 "KEYWORD_AGILE"
@@ -147,9 +147,9 @@ namespace M4A1Mod.Survivors.M4A1
             stunGrenadeInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "STUN_GRENADE_NAME";
             stunGrenadeInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "STUN_GRENADE_DESCRIPTION";
             // Stun builds its own array so it can add the stunning keyword. The other grenades
-            // share the debugKeywordsGrenade instance itself, so any change to that array shows up
+            // share the grenadeKeywordTokens instance itself, so any change to that array shows up
             // on all three.
-            stunGrenadeInfo.keywordTokens = new string[] { debugKeywordsGrenade[0], debugKeywordsGrenade[1], "KEYWORD_STUNNING" };
+            stunGrenadeInfo.keywordTokens = new string[] { grenadeKeywordTokens[0], grenadeKeywordTokens[1], "KEYWORD_STUNNING" };
             stunGrenadeInfo.skillIcon = assetBundle.LoadAsset<Sprite>("grenadeStun");
 
             stunGrenadeInfo.activationState = new SerializableEntityStateType(typeof(ThrowStun));
@@ -184,7 +184,7 @@ namespace M4A1Mod.Survivors.M4A1
             explosiveGrenadeInfo.skillName = "M4A1ExplosiveGrenade";
             explosiveGrenadeInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "EXPLOSIVE_GRENADE_NAME";
             explosiveGrenadeInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "EXPLOSIVE_GRENADE_DESCRIPTION";
-            explosiveGrenadeInfo.keywordTokens = debugKeywordsGrenade;
+            explosiveGrenadeInfo.keywordTokens = grenadeKeywordTokens;
             explosiveGrenadeInfo.skillIcon = assetBundle.LoadAsset<Sprite>("grenadeExplosive");
 
             explosiveGrenadeInfo.activationState = new SerializableEntityStateType(typeof(ThrowExplosive));
@@ -216,7 +216,7 @@ namespace M4A1Mod.Survivors.M4A1
             incendiaryGrenadeInfo.skillName = "M4A1IncendiaryGrenade";
             incendiaryGrenadeInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "INCENDIARY_GRENADE_NAME";
             incendiaryGrenadeInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "INCENDIARY_GRENADE_DESCRIPTION";
-            incendiaryGrenadeInfo.keywordTokens = debugKeywordsGrenade;
+            incendiaryGrenadeInfo.keywordTokens = grenadeKeywordTokens;
             incendiaryGrenadeInfo.skillIcon = assetBundle.LoadAsset<Sprite>("grenadeIncendiary");
 
             incendiaryGrenadeInfo.activationState = new SerializableEntityStateType(typeof(ThrowIncendiary));
@@ -248,7 +248,7 @@ namespace M4A1Mod.Survivors.M4A1
             smokeGrenadeInfo.skillName = "M4A1SmokeGrenade";
             smokeGrenadeInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "SMOKE_GRENADE_NAME";
             smokeGrenadeInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "SMOKE_GRENADE_DESCRIPTION";
-            smokeGrenadeInfo.keywordTokens = debugKeywordsGrenade;
+            smokeGrenadeInfo.keywordTokens = grenadeKeywordTokens;
             smokeGrenadeInfo.skillIcon = assetBundle.LoadAsset<Sprite>("grenadeSmoke");
 
             smokeGrenadeInfo.activationState = new SerializableEntityStateType(typeof(ThrowSmoke));
@@ -278,20 +278,20 @@ namespace M4A1Mod.Survivors.M4A1
 
             #region Utility
             // Equip Particle Cannon
-            string[] debugKeywordsEquip = new string[]
+            string[] equipKeywordTokens = new string[]
             {
                 TORVIFEN_M4A1_PREFIX + "KEYWORD_DISABLED_BY_RESPAWN_SICKNESS"
             };
             // AddToArray returns a new array, so this reassigns the variable rather than changing
             // it in place. Both equip skills then share the resulting instance.
-            if (Constants.DummyLink.Dummy.copyPowerWeaponUsage) debugKeywordsEquip = debugKeywordsEquip.AddToArray(TORVIFEN_M4A1_PREFIX + "KEYWORD_DUMMIES_USES_TOGETHER");
+            if (Constants.DummyLink.Dummy.copyPowerWeaponUsage) equipKeywordTokens = equipKeywordTokens.AddToArray(TORVIFEN_M4A1_PREFIX + "KEYWORD_DUMMIES_USES_TOGETHER");
 
             SkillDefInfo equipParticleCannonInfo = new SkillDefInfo();
             equipParticleCannonInfo.skillName = "M4A1EquipParticleCannon";
             equipParticleCannonInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "EQUIP_PARTICLE_CANNON_NAME";
             equipParticleCannonInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "EQUIP_PARTICLE_CANNON_DESCRIPTION";
             equipParticleCannonInfo.skillIcon = assetBundle.LoadAsset<Sprite>("equipParticleCannon");
-            equipParticleCannonInfo.keywordTokens = debugKeywordsEquip;
+            equipParticleCannonInfo.keywordTokens = equipKeywordTokens;
 
             equipParticleCannonInfo.activationState = new SerializableEntityStateType(typeof(SkillStates.Equip.ParticleCannon));
             // Equips run on the "Body" state machine at PrioritySkill. This lets them interrupt
@@ -328,7 +328,7 @@ namespace M4A1Mod.Survivors.M4A1
             equipMinigunInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "EQUIP_MINIGUN_NAME";
             equipMinigunInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "EQUIP_MINIGUN_DESCRIPTION";
             equipMinigunInfo.skillIcon = assetBundle.LoadAsset<Sprite>("equipMinigun");
-            equipMinigunInfo.keywordTokens = debugKeywordsEquip;
+            equipMinigunInfo.keywordTokens = equipKeywordTokens;
 
             equipMinigunInfo.activationState = new SerializableEntityStateType(typeof(SkillStates.Equip.Minigun));
             equipMinigunInfo.activationStateMachineName = "Body";
@@ -430,7 +430,7 @@ namespace M4A1Mod.Survivors.M4A1
             minigunInfo.skillNameToken = TORVIFEN_M4A1_PREFIX + "MINIGUN_NAME";
             minigunInfo.skillDescriptionToken = TORVIFEN_M4A1_PREFIX + "MINIGUN_DESCRIPTION";
             minigunInfo.skillIcon = assetBundle.LoadAsset<Sprite>("minigun");
-            // These fields (lines 374 and 388) are the only flags set on the alternative weapons.
+            // These fields are the only flags set on the alternative weapons.
             // All stock, cooldown and sprint behaviour comes from the SkillDefInfo defaults.
             minigunInfo.isCombatSkill = true;
 
