@@ -48,9 +48,9 @@ namespace M4A1Mod.Survivors.M4A1
             float closeRange = 0f;
             // Assault Rifle range is 0 to this value. closeRange and midRange both being 0 means
             // every weapon driver starts at point blank.
-            float meleeRange = Constants.AssaultRifle.maxRange;
+            float assaultRifleRange = Constants.AssaultRifle.maxRange;
             float midRange = 0f;
-            float rocketRange = Constants.ParticleCannon.range;
+            float particleCannonRange = Constants.ParticleCannon.range;
             float farRange = 99999f;
 
             // Override/Generic skill entries - Put these at the top
@@ -85,7 +85,7 @@ namespace M4A1Mod.Survivors.M4A1
                 name = "Fire Particle Cannon",
                 requiredSkill = SkillDefs.particleCannon,
                 minDistance = midRange,
-                maxDistance = rocketRange
+                maxDistance = particleCannonRange
             });
             //Minigun
             Primary(new SkillDriverProps
@@ -110,7 +110,7 @@ namespace M4A1Mod.Survivors.M4A1
                 name = "Fire Assault Rifle",
                 requiredSkill = SkillDefs.assaultRifle,
                 minDistance = closeRange,
-                maxDistance = meleeRange
+                maxDistance = assaultRifleRange
             });
             // Has no required skill and keeps the default maxDistance. It catches any primary
             // whose specific driver did not match, but only inside the shortest weapon range.

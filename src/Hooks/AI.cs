@@ -50,9 +50,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
             // dummy link spawn effect
             GameObject hurtBoxObj = childLocator.FindChild("MainHurtbox").gameObject;
-            RoR2.EffectData effectData = new RoR2.EffectData
-            {
-            };
+            RoR2.EffectData effectData = new RoR2.EffectData();
 
             effectData.SetHurtBoxReference(hurtBoxObj.GetComponent<HurtBox>());
             RoR2.EffectManager.SpawnEffect(Assets.dummyLinkSpawnLocationEffect, effectData, true);
@@ -74,9 +72,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
             RoR2.Audio.PointSoundManager.EmitSoundServer(dummySpawnMuzzleSoundEventDef.index, owner.GetBody().transform.position);
 
             // dummy initial spawn
-            GameObject teleportEffectPrefab = teleportPrefab;
-
-            if (teleportEffectPrefab)
+            if (teleportPrefab)
             {
                 // The delay runner is attached to the dummy body, so it lives only as long as that
                 // body.
@@ -88,7 +84,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
             {
                 yield return new WaitForSeconds(SpawnTeleporterState.initialDelay);
 
-                EffectManager.SimpleEffect(teleportEffectPrefab, dummyMaster.GetBody().transform.position, Quaternion.identity, true);
+                EffectManager.SimpleEffect(teleportPrefab, dummyMaster.GetBody().transform.position, Quaternion.identity, true);
                 new PlaySoundNetworkRequest(dummyMaster.GetBody().netId, SpawnTeleporterState.soundString).Send(NetworkDestination.Clients);
             }
         }
@@ -162,18 +158,18 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 // link master name.
                 if (characterMaster && !characterMaster.GetComponent<PlayerCharacterMasterController>() && isDummylink && Util.IsDontDestroyOnLoad(characterMaster.gameObject))
                 {
-                    Vector3 vector = Vector3.zero;
+                    Vector3 position = Vector3.zero;
                     Quaternion rotation = Quaternion.identity;
 
                     // Without a spawn point, the dummy respawns at the world origin.
                     if (spawnpoint)
                     {
-                        vector = spawnpoint.position;
+                        position = spawnpoint.position;
                         rotation = spawnpoint.rotation;
 
                         BaseAI ai = characterMaster.GetComponent<BaseAI>();
-                        CharacterBody component = characterMaster.bodyPrefab.GetComponent<CharacterBody>();
-                        if (ai && component)
+                        CharacterBody prefabBody = characterMaster.bodyPrefab.GetComponent<CharacterBody>();
+                        if (ai && prefabBody)
                         {
                             NodeGraph desiredSpawnNodeGraph = ai.GetDesiredSpawnNodeGraph();
                             if (desiredSpawnNodeGraph)
@@ -181,12 +177,12 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                                 List<NodeGraph.NodeIndex> nodeIndicies = CollectionPool<NodeGraph.NodeIndex, List<NodeGraph.NodeIndex>>.RentCollection();
                                 // The search finds nodes 10 to 100 units from the spawn point that
                                 // fit the body's hull. The hull class becomes a single mask bit.
-                                desiredSpawnNodeGraph.FindNodesInRange(vector, 10f, 100f, (HullMask)(1 << (int)component.hullClassification), nodeIndicies);
+                                desiredSpawnNodeGraph.FindNodesInRange(position, 10f, 100f, (HullMask)(1 << (int)prefabBody.hullClassification), nodeIndicies);
                                 // If no node qualifies, the dummy keeps the spawn point position
                                 // itself.
-                                if ((float)nodeIndicies.Count > 0f)
+                                if (nodeIndicies.Count > 0)
                                 {
-                                    desiredSpawnNodeGraph.GetNodePosition(nodeIndicies[UnityEngine.Random.Range(0, nodeIndicies.Count)], out vector);
+                                    desiredSpawnNodeGraph.GetNodePosition(nodeIndicies[UnityEngine.Random.Range(0, nodeIndicies.Count)], out position);
                                 }
                                 // The list is handed back to the pool. The returned value replaces
                                 // the reference so the rented list is not reused here.
@@ -195,7 +191,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                         }
                     }
 
-                    characterMaster.Respawn(vector, rotation, true);
+                    characterMaster.Respawn(position, rotation, true);
                 } 
             }
         }
@@ -224,9 +220,9 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                         // Each dummy is resynced with the player master, as on first deploy.
                         Utils.ResyncDummySkills(dummyLink, characterMaster);
 
-                        M4A1EliteAdder m4A1Prefab = dummyLink.GetComponent<M4A1EliteAdder>();
-                        if (m4A1Prefab)
-                            m4A1Prefab.AddBuffs();
+                        M4A1EliteAdder eliteAdder = dummyLink.GetComponent<M4A1EliteAdder>();
+                        if (eliteAdder)
+                            eliteAdder.AddBuffs();
                     }
                 }
             }

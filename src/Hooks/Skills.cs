@@ -85,20 +85,20 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                 skillIcon.stockText.gameObject.SetActive(false);
                 
                 // Fallback to the full sickness time if the buff has no timed entry.
-                var timeLost = Constants.DummyLink.Passive.respawnSicknessTime;
+                var timeLeft = Constants.DummyLink.Passive.respawnSicknessTime;
 
                 for (int i = 0; i < sCharacterBody.timedBuffs.Count; i++)
                 {
                     if (sCharacterBody.timedBuffs[i].buffIndex == M4A1.Buffs.respawnSicknessDebuff.buffIndex)
                     {
-                        timeLost = sCharacterBody.timedBuffs[i].timer;
+                        timeLeft = sCharacterBody.timedBuffs[i].timer;
                         break;
                     }
                 }
                 skillIcon.cooldownText.gameObject.SetActive(true);
                 SkillIcon.sharedStringBuilder.Clear();
                 // With zero precision 3.6 seconds shows as "4".
-                double nearest = System.Math.Round(timeLost, respawnSicknessCooldownTimePrecision);
+                double nearest = System.Math.Round(timeLeft, respawnSicknessCooldownTimePrecision);
                 SkillIcon.sharedStringBuilder.Append(nearest);
                 skillIcon.cooldownText.SetText(SkillIcon.sharedStringBuilder);
 
@@ -359,12 +359,12 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                         return;
 
                     Log.DebugConditional("Setting up dummy link item stack counts", Log.DebugLevel.Normal);
-                    var ownerCount = inventoryCurrent.permanentItemStacks;
+                    var ownerItems = inventoryCurrent.permanentItemStacks;
                     var stackValues = RoR2.ItemCatalog.RequestItemStackArray();
-                    var nonZeroItems = ownerCount.GetNonZeroIndicesSpan();
+                    var nonZeroItems = ownerItems.GetNonZeroIndicesSpan();
                     foreach (ItemIndex itemIndex in nonZeroItems)
                     {
-                        stackValues[(int)itemIndex] = ownerCount.GetStackValue(itemIndex);
+                        stackValues[(int)itemIndex] = ownerItems.GetStackValue(itemIndex);
                     }
                     // Blacklisted items are zeroed after copying, so dummies never get them.
                     foreach (var blacklistedItem in Utils.M4A1.GetBlacklistedItems())
@@ -383,12 +383,12 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
 
                         var dummyItems = dummyInventory.permanentItemStacks;
 
-                        var dummyStacks = dummyItems.GetNonZeroIndicesSpan();
+                        var dummyNonZeroItems = dummyItems.GetNonZeroIndicesSpan();
                         bool inventoryChanged = false;
 
                         // A different count of distinct items, leaving out her blacklisted items
                         // and the change filter, is enough to rebuild without comparing values.
-                        if (dummyStacks.ToArray().Count(item => !changeFilter.Contains(item)) != ownerDistinct)
+                        if (dummyNonZeroItems.ToArray().Count(item => !changeFilter.Contains(item)) != ownerDistinct)
                         {
                             inventoryChanged = true;
                         }
