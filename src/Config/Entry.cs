@@ -28,14 +28,12 @@ namespace M4A1Mod.Survivors.M4A1.Config
         {
 			if(entry is GenericEntry<T>)
             {
-				GenericEntry<T> g = entry as GenericEntry<T>;
-
-				return g.value;
+				return ((GenericEntry<T>)entry).value;
             }
             else
             {
 				// Null-conditional accesses keep logging from failing on a null entry.
-				Log.Debug("Invalid cast! Attempted to obtain " + typeof(T)?.Name + " from config value 'sectionName': " + entry?.sectionName + " 'title': " + entry?.title + ", 'description': " + entry?.description);
+				Log.Debug("Invalid cast! Attempted to obtain " + typeof(T).Name + " from config value 'sectionName': " + entry?.sectionName + " 'title': " + entry?.title + ", 'description': " + entry?.description);
 				throw new InvalidCastException();
             }
         }
@@ -80,7 +78,7 @@ namespace M4A1Mod.Survivors.M4A1.Config
 
 			// Forces binding during construction so every entry appears in the config file at load
 			// time.
-			var value2 = value;
+			_ = value;
 
 			Log.DebugConditional($"current value of {title}: {value}", Log.DebugLevel.Spammy);
 		}
@@ -106,27 +104,19 @@ namespace M4A1Mod.Survivors.M4A1.Config
         {			
 			if(entry is ConfigEntry<bool>)
             {
-				var x = entry as ConfigEntry<bool>;
-
-				ModSettingsManager.AddOption(new CheckBoxOption(x));
+				ModSettingsManager.AddOption(new CheckBoxOption(entry as ConfigEntry<bool>));
             }
 			else if(entry is ConfigEntry<float>)
             {
-				var x = entry as ConfigEntry<float>;
-
-				ModSettingsManager.AddOption(new FloatFieldOption(x));
+				ModSettingsManager.AddOption(new FloatFieldOption(entry as ConfigEntry<float>));
             }
 			else if(entry is ConfigEntry<int>)
             {
-				var x = entry as ConfigEntry<int>;
-
-				ModSettingsManager.AddOption(new IntFieldOption(x));
+				ModSettingsManager.AddOption(new IntFieldOption(entry as ConfigEntry<int>));
             }
 			else if(entry is ConfigEntry<string>)
             {
-				var x = entry as ConfigEntry<string>;
-
-				ModSettingsManager.AddOption(new StringInputFieldOption(x));
+				ModSettingsManager.AddOption(new StringInputFieldOption(entry as ConfigEntry<string>));
             } //else it's something we don't care about
 		}
 	}

@@ -56,6 +56,6 @@ namespace M4A1Mod.Survivors.M4A1.Config
 	/// </summary>
 	public static class Mod
     {
-        public static ConfigEntry<int> debugLevel = M4A1Mod.Modules.Config.BindAndOptions("Mod Options", "Debug Level", 0, "Only useful for the developer(s?) of this mod. Setting this any higher than zero will make these messages visible.");
+        public static ConfigEntry<int> debugLevel = M4A1Mod.Modules.Config.BindAndOptions(SectionNames.Mod, "Debug Level", 0, "Only useful for the developer(s?) of this mod. Setting this any higher than zero will make these messages visible.");
 	}
 }

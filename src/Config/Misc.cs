@@ -14,7 +14,7 @@ namespace M4A1Mod.Survivors.M4A1.Config
     /// </summary>
     static class Misc
     {
-        private static readonly Entries entries = new Entries("Miscellaneous");
+        private static readonly Entries entries = new Entries(SectionNames.Misc);
         /// <summary>
         /// Restart is required for the icon setting.
         /// </summary>

@@ -18,7 +18,7 @@ namespace M4A1Mod.Survivors.M4A1.Config
     /// </summary>
     static class Stats
     {
-		private static readonly Entries entries = new Entries("Stats");
+		private static readonly Entries entries = new Entries(SectionNames.Stats);
 		/// <summary>
 		/// Float literals throughout; read as float.
 		/// </summary>

@@ -44,13 +44,13 @@ namespace M4A1Mod.Survivors.M4A1.Config.Grenades {
         /// the default 150 gives 150/250 = 60% damage reduction.
         /// </summary>
         public static Entry armor = entries.Init(
-            $"Smoke buff armor",
+            "Smoke buff armor",
             150f,
             "For reference, Jade Elephant gives you 500 armor, which is 83.33% damage reduction."
         );
 
         public static Entry armorDebuff = entries.Init(
-            $"Smoke debuff armor",
+            "Smoke debuff armor",
             -30f,
             "Armor reduction from multiple smokes do not stack."
         );
