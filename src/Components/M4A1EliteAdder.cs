@@ -42,7 +42,7 @@ namespace M4A1Mod.Survivors.M4A1.Components {
             // Walks the shuffled order, skips filtered buffs, and stops at scepterEliteBuffCount;
             // it takes fewer if not enough unfiltered buffs remain.
             for(int i = 0; i < rawEliteBuffIndices.Length; i++) {
-                if(filteredIndices.TryGetValue(rawEliteBuffIndices[i], out BuffIndex result)) {
+                if(filteredIndices.Contains(rawEliteBuffIndices[i])) {
                     Log.DebugConditional(BuffCatalog.GetBuffDef(rawEliteBuffIndices[i]).name + " filtered", Log.DebugLevel.Normal);
                     continue;
                 }
