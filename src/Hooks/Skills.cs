@@ -399,7 +399,7 @@ namespace M4A1Mod.Survivors.M4A1.Hooks
                             for (int i = 0; i < RoR2.ItemCatalog.itemCount; i++)
                             {
                                 var item = (RoR2.ItemIndex)i;
-                                if (Constants.DummyLink.Skill.inventoryChangeFilter.Contains(item))
+                                if (changeFilter.Contains(item))
                                     continue;
                                 if (stackValues[i] != dummyItems.GetStackValue(item))
                                 {
